@@ -1,4 +1,3 @@
-using DevExpress.Utils.DirectXPaint.Svg;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;

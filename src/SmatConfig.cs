@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using DevExpress.Data.Filtering;
 using DevExpress.Utils;
 using DevExpress.Xpo;
-using DevExpress.Xpo.DB.Helpers;
 using DevExpress.XtraEditors;
 using DevExpress.XtraLayout;
 using DevExpress.XtraVerticalGrid;

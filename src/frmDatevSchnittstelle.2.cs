@@ -3,10 +3,8 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using K3Daten;
-using K3DBAL;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
-using DevExpress.Data.Filtering.Exceptions;
 namespace DatevSchnittstelle
 {
     public partial class frmDatevSchnittstelle :DevExpress.XtraEditors.XtraForm

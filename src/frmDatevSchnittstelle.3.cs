@@ -71,12 +71,12 @@ namespace DatevSchnittstelle
 
                 if (this.cboBuchungsJahre.SelectedItem == null || this.cboBuchungsJahre.SelectedItem.ToString() == String.Empty)
                 {
-                    MessageBox.Show(TranslationStrings.TLS_erstBuchungsjahrundmonatwaehlen);
+                    MessageBox.Show(TLS_erstBuchungsjahrundmonatwaehlen);
                     return;
                 }
                 if (this.cboBuchungsMonat.SelectedItem == null || this.cboBuchungsMonat.SelectedItem.ToString() == String.Empty)
                 {
-                    MessageBox.Show(TranslationStrings.TLS_Buchungsmonatwaehlen);
+                    MessageBox.Show(TLS_Buchungsmonatwaehlen);
                     return;
                 }
                 foreach (DataRow dr in Monate.Rows)
@@ -401,7 +401,7 @@ namespace DatevSchnittstelle
                                             // If the course started on or before the document, the
                                             // document date is used; otherwise the course start is
                                             // used.
-                                            if(zeitdatumVon <= cT.docErstelltAm)
+                                            if(zeitdatumVon <= cT.dokErstelltAm)
                                             {
                                                 var date = cT.dokErstelltAm;
                                                 var jahrAnfang = date.Year.ToString().Substring(2, 2);
@@ -834,7 +834,7 @@ namespace DatevSchnittstelle
                                         if (q.Count() > 0)
                                         {
                                             var zeitdatumVon = q.Min(x => x.StartTime);
-                                            if (zeitdatumVon <= cT.docErstelltAm)
+                                            if (zeitdatumVon <= cT.dokErstelltAm)
                                             {
                                                 var date = cT.dokErstelltAm;
                                                 var jahrAnfang = date.Year.ToString().Substring(2, 2);
@@ -1165,7 +1165,7 @@ namespace DatevSchnittstelle
                                         if (q.Count() > 0)
                                         {
                                             var zeitdatumVon = q.Min(x => x.StartTime);
-                                            if (zeitdatumVon <= cT.docErstelltAm)
+                                            if (zeitdatumVon <= cT.dokErstelltAm)
                                             {
                                                 var date = cT.dokErstelltAm;
                                                 var jahrAnfang = date.Year.ToString().Substring(2, 2);
@@ -1570,7 +1570,7 @@ namespace DatevSchnittstelle
                                         if (q.Count() > 0)
                                         {
                                             var zeitdatumVon = q.Min(x => x.StartTime);
-                                            if (zeitdatumVon <= cT.docErstelltAm)
+                                            if (zeitdatumVon <= cT.dokErstelltAm)
                                             {
                                                 var date = cT.dokErstelltAm;
                                                 var jahrAnfang = date.Year.ToString().Substring(2, 2);

@@ -1,7 +1,5 @@
-using DevExpress.Data.NetCompatibility.Extensions;
 using K3Daten;
 using DevExpress.XtraEditors;
-using DevExpress.XtraEditors.DXErrorProvider;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -473,7 +473,7 @@ namespace DatevSchnittstelle
 												// If the course had already started when the
 												// document was created, the document date is used.
 												// Otherwise the course start date is used.
-												if (kursBeginn <= cashTermin.docErstelltAm)
+												if (kursBeginn <= cashTermin.dokErstelltAm)
 												{
 													DateTime stichtag = cashTermin.dokErstelltAm;
 													string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
@@ -1022,7 +1022,7 @@ namespace DatevSchnittstelle
 											{
 												DateTime kursBeginn = (from x in kursZeiten
 													select x.StartTime).Min<DateTime>();
-												if (kursBeginn <= cashTermin.docErstelltAm)
+												if (kursBeginn <= cashTermin.dokErstelltAm)
 												{
 													DateTime stichtag = cashTermin.dokErstelltAm;
 													string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
@@ -1456,7 +1456,7 @@ namespace DatevSchnittstelle
 											{
 												DateTime kursBeginn = (from x in kursZeiten
 													select x.StartTime).Min<DateTime>();
-												if (kursBeginn <= stornoTermin.docErstelltAm)
+												if (kursBeginn <= stornoTermin.dokErstelltAm)
 												{
 													DateTime stichtag = stornoTermin.dokErstelltAm;
 													string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
@@ -1960,7 +1960,7 @@ namespace DatevSchnittstelle
 											{
 												DateTime kursBeginn = (from x in kursZeiten
 													select x.StartTime).Min<DateTime>();
-												if (kursBeginn <= stornoTermin.docErstelltAm)
+												if (kursBeginn <= stornoTermin.dokErstelltAm)
 												{
 													DateTime stichtag = stornoTermin.dokErstelltAm;
 													string jahrKurz = stichtag.Year.ToString().Substring(2, 2);

@@ -5,10 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.Xpo;
-using DevExpress.Xpo.DB;
-using Login;
 using K3Daten;
-using K3DBAL;
 
 
 namespace DatevSchnittstelle

@@ -1,4 +1,3 @@
-using DevExpress.Data;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraLayout;
@@ -14,8 +13,6 @@ using System.Windows.Forms;
 using K3Daten.Data;
 
 using System.Globalization;
-using DevExpress.Xpo.DB.Helpers;
-using K3Daten.PriceClasses;
 
 namespace DatevSchnittstelle
 {
@@ -56,7 +53,7 @@ namespace DatevSchnittstelle
                 // replicated.
                 if (globaleWerte.Instance().nutzeReplikation)
                 {
-                    streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geändert, cash.repGuid);
+                    streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
                 }
                 cash.Save();
             }
@@ -157,7 +154,7 @@ namespace DatevSchnittstelle
                     cash.ProcessIDCashTermine = "Datev Datei eingelesen";
                     if (globaleWerte.Instance().nutzeReplikation)
                     {
-                        streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geändert, cash.repGuid);
+                        streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
                     }
                     cash.Save();
                 }
@@ -197,7 +194,7 @@ namespace DatevSchnittstelle
                         cash.ProcessIDCashTermine = "Datev Datei eingelesen";
                         if (globaleWerte.Instance().nutzeReplikation)
                         {
-                            streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geändert, cash.repGuid);
+                            streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
                         }
                         cash.Save();
                     }

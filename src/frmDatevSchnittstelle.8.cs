@@ -1,10 +1,7 @@
 using K3Daten;
 using System.Windows.Forms;
-using Excel = Microsoft.Office.Interop.Excel;
 using System.Data.OleDb;
 using DevExpress.Xpo;
-using DevExpress.Spreadsheet;
-using K3DBAL;
 
 namespace DatevSchnittstelle
 {

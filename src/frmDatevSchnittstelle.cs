@@ -15,9 +15,9 @@ namespace DatevSchnittstelle
 {
     public partial class frmDatevSchnittstelle : DevExpress.XtraEditors.XtraForm
     {
-        private int stapelID;
-        private bool usePredefienedStapel;
-        private CustomAccountingMapper _SelectedCustomerAccount;
+        private int StapelID;
+        private bool UsePredefienedStapel;
+        private CustomAccountingMapper selectedCustomerAccount;
         private CKontenRahmen Kontenrahmen;
         private BuchungsstapelConfig buchungsstapelConfig;
         private PropertiesForDatev PropertiesClass;

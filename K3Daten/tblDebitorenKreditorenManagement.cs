@@ -1,0 +1,33 @@
+using DevExpress.Xpo;
+
+namespace K3Daten
+{
+    /// <summary>
+    /// Debitorennummer (Personenkonto in der Buchhaltung) eines Teilnehmers.
+    /// </summary>
+    public class tblDebitorenKreditorenManagement : XPBaseObject
+    {
+        public enum typeOfAccountingRelation
+        {
+            Debitor
+        }
+
+        /// <summary>Neuer Eintrag in XpoDefault.Session.</summary>
+        public tblDebitorenKreditorenManagement() : base() { }
+
+        public tblDebitorenKreditorenManagement(Session session) : base(session) { }
+
+        [Key(true)]
+        public int AutoID { get; set; }
+
+        [Association("Teilnehmer-DebitorenKreditoren")]
+        public tblTeilnehmer RefTotblTeilnehmerDeKr { get; set; }
+
+        public typeOfAccountingRelation KindoFRelation { get; set; }
+
+        public string Debitorennummer1 { get; set; }
+        public string Debitorennummer2 { get; set; }
+        public string Steuernummer { get; set; }
+        public string Umsatzsteuernummer { get; set; }
+    }
+}
