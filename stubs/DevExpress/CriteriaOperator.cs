@@ -1,9 +1,8 @@
 // Stand-in for the DevExpress library (DevExpress.Data.Filtering), written from this project's callers.
-// It knows the two criteria forms the callers write: "Name like 'text'" and
-// "Name = false|true|number|'text'" (a ? takes the next of the parameters).
+// It knows the two criteria forms the callers write: "Name like 'text'" (% and _ as wildcards,
+// case-insensitive) and "Name = false|true|number|'text'".
 using System;
 using System.Globalization;
-using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -12,7 +11,7 @@ namespace DevExpress.Data.Filtering
     public abstract class CriteriaOperator
     {
         private static readonly Regex Syntax = new Regex(
-            @"^\s*\[?(?<name>[A-Za-z_][A-Za-z0-9_]*(\.[A-Za-z_][A-Za-z0-9_]*)*)\]?\s*(?<op>=|\blike\b)\s*(?<value>'(?:[^']|'')*'|\?|[^\s']+)\s*$",
+            @"^\s*(?<name>\w+)\s*(?<op>=|\blike\b)\s*(?<value>'(?:[^']|'')*'|[^\s']+)\s*$",
             RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
         public static CriteriaOperator Parse(string criteria, params object[] parameters)
@@ -24,18 +23,10 @@ namespace DevExpress.Data.Filtering
             string name = m.Groups["name"].Value;
             string token = m.Groups["value"].Value;
             object value;
-            if (token == "?")
-            {
-                if (parameters == null || parameters.Length == 0)
-                    throw new FormatException("Criteria parameter missing: " + criteria);
-                value = parameters[0];
-            }
-            else if (token.StartsWith("'"))
+            if (token.StartsWith("'"))
                 value = token.Substring(1, token.Length - 2).Replace("''", "'");
-            else if (string.Equals(token, "true", StringComparison.OrdinalIgnoreCase))
-                value = true;
-            else if (string.Equals(token, "false", StringComparison.OrdinalIgnoreCase))
-                value = false;
+            else if (bool.TryParse(token, out bool flag))
+                value = flag;
             else if (decimal.TryParse(token, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal number))
                 value = number;
             else
@@ -43,26 +34,15 @@ namespace DevExpress.Data.Filtering
 
             if (m.Groups["op"].Value == "=")
                 return new EqualsOperator(name, value);
-            return new LikeOperator(name, Convert.ToString(value, CultureInfo.InvariantCulture));
+            return new LikeOperator(name, (string)value);
         }
 
         /// <summary>True when the object meets the criteria.</summary>
         internal abstract bool Fit(object target);
 
-        /// <summary>Value of a property path (Name or Ref.Name) of the object, null when a step is null.</summary>
-        protected static object ValueOf(object target, string path)
+        protected static object ValueOf(object target, string name)
         {
-            object current = target;
-            foreach (string part in path.Split('.'))
-            {
-                if (current == null)
-                    return null;
-                PropertyInfo property = current.GetType().GetProperty(part, BindingFlags.Public | BindingFlags.Instance);
-                if (property == null)
-                    throw new InvalidOperationException("Property " + part + " not found on " + current.GetType().Name);
-                current = property.GetValue(current, null);
-            }
-            return current;
+            return target.GetType().GetProperty(name).GetValue(target, null);
         }
 
         private sealed class LikeOperator : CriteriaOperator
@@ -105,23 +85,9 @@ namespace DevExpress.Data.Filtering
             internal override bool Fit(object target)
             {
                 object actual = ValueOf(target, name);
-                if (actual == null || value == null)
-                    return actual == null && value == null;
-                if (actual is Enum && value is string)
-                    return string.Equals(actual.ToString(), (string)value, StringComparison.Ordinal);
-                if (actual is Enum)
-                    actual = Convert.ToInt64(actual, CultureInfo.InvariantCulture);
-                if (IsNumber(actual) && IsNumber(value))
-                    return Convert.ToDecimal(actual, CultureInfo.InvariantCulture) == Convert.ToDecimal(value, CultureInfo.InvariantCulture);
-                if (actual is Guid && value is string)
-                    return Guid.TryParse((string)value, out Guid g) && g.Equals(actual);
-                return actual.Equals(value);
-            }
-
-            private static bool IsNumber(object o)
-            {
-                return o is int || o is long || o is short || o is byte || o is decimal || o is double || o is float
-                    || o is uint || o is ulong || o is ushort || o is sbyte;
+                if (value is decimal && actual != null && !(actual is bool))
+                    return Convert.ToDecimal(actual, CultureInfo.InvariantCulture) == (decimal)value;
+                return Equals(actual, value);
             }
         }
     }
