@@ -106,7 +106,7 @@ namespace DatevSchnittstelle
                     }
 
                     MemoryStream ms = new MemoryStream();
-                    ms = streamHelper.CreateMemoryStream(Path.Combine(streamHelper.AssemblyDirectory, @"datev\datevSmartConfig.pop"));
+                    ms = streamHelper.CreateMemoryStream(file);
                     csE.doc = K3Daten.streamHelper.convertToCompressedByte(ms);
                     csE.docExt = "DatevSmartConfig";
                     csE.DocName = "datevSmartConfig.pop";

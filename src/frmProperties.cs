@@ -80,7 +80,7 @@ namespace DatevSchnittstelle
                     versionId = csb.VersionsID;
                 }
                 MemoryStream memStream = new MemoryStream();
-                var locPath = Path.Combine(streamHelper.AssemblyDirectory, @"datev\datev.pop");
+                var locPath = file;
                 memStream = streamHelper.CreateMemoryStream(locPath);
                 csb.doc = streamHelper.convertToCompressedByte(memStream);
                 csb.docExt = "DatevProperties";

@@ -99,7 +99,7 @@ namespace DatevSchnittstelle
                         }
                        
                        MemoryStream steamuploadfile = new MemoryStream();
-                        steamuploadfile = streamHelper.CreateMemoryStream(Path.Combine(streamHelper.AssemblyDirectory, @"datev\KontenrahmenDatev.Standard"));
+                        steamuploadfile = streamHelper.CreateMemoryStream(fileKontenrahmen);
 
                         xpCSE.doc = streamHelper.convertToCompressedByte(steamuploadfile);                        
                         

@@ -99,7 +99,7 @@ namespace DatevSchnittstelle.Tests
     /// <summary>
     /// Answers the modal dialogs that open while it runs: a message box is noted and closed with
     /// the given answer, a file dialog is confirmed with the name it was given (written into the
-    /// current directory) or with Datei.
+    /// current directory) or with Datei. The project's own dialogs (the settings) are left to the test.
     /// </summary>
     public sealed class Dialoge : IDisposable
     {
@@ -112,7 +112,7 @@ namespace DatevSchnittstelle.Tests
         {
             timer.Tick += (s, e) =>
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.GetType().Assembly == typeof(Form).Assembly).ToList())
                 {
                     FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
                     if (text != null)

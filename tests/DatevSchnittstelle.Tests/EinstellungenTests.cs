@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using DevExpress.Xpo;
+using K3Daten;
+using Xunit;
+
+namespace DatevSchnittstelle.Tests
+{
+    public class EinstellungenTests
+    {
+        /// <summary>
+        /// Each settings dialog, opened from its button with the organiser "Akademie Nord" chosen,
+        /// shows that organiser's settings, saves the edit into its file in datev/ and a gzip copy
+        /// into the data file, and the window reloads it.
+        /// </summary>
+        [Theory]
+        [InlineData("btnLoadProps_Click", "PropertiesClass", "BeraterNummer", "1001", "4711", "datevAkademie Nord.pop", "DatevProperties")]
+        [InlineData("btnOpenKontenrahmen_Click", "Kontenrahmen", "ErloesKonto19", "8400", "8401", "KontenrahmenDatevAkademie Nord.Standard", "KontenrahmenDatev")]
+        [InlineData("btnSmartConfig_Click", "buchungsstapelConfig", "Buchungstext", false, true, "datevSmartConfigAkademie Nord.pop", "DatevSmartConfig")]
+        public void Dialog_SpeichertDateiUndKopie_FensterLaedtNeu(string knopf, string feld, string eigenschaft, object vorher, object wert, string datei, string docExt)
+        {
+            string daten = Umgebung.Daten(Testdaten.ZweiVeranstalter);
+            Umgebung.Einstellungen(Umgebung.Datev(), Umgebung.Kontenrahmen(), new BuchungsstapelConfig { Buchungstext = false }, "Akademie Nord");
+            K3Daten.Data.centralTempDataStore.Instance().VeranstalterAuswahlFuerNachfolgeFenster = new XPQuery<tblTeilnehmer>(XpoDefault.Session).First(t => t.TNID == 1);
+            object angezeigt = null;
+            using (var dialoge = new Dialoge())
+            using (var fenster = Umgebung.Fenster())
+            using (var timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.GetType().Assembly == typeof(frmProperties).Assembly);
+                    if (dialog == null) return;
+                    timer.Stop();
+                    object einstellung = Umgebung.Feld<PropertyGrid>(dialog, "propertyGridControl1").SelectedObject;
+                    angezeigt = Wert(einstellung, eigenschaft);
+                    einstellung.GetType().GetProperty(eigenschaft).SetValue(einstellung, wert);
+                    Umgebung.Feld<Button>(dialog, "btnSave").PerformClick();
+                    dialog.Close();
+                };
+                timer.Start();
+                Umgebung.Klicken(fenster, knopf);
+                Assert.Empty(dialoge.Meldungen);
+                Assert.Equal(vorher, angezeigt);
+                Assert.Equal(wert, Wert(Umgebung.Feld<object>(fenster, feld), eigenschaft));
+            }
+            string pfad = Path.Combine(Umgebung.DatevOrdner, datei);
+            using (Stream stream = File.OpenRead(pfad))
+            {
+                Assert.Equal(wert, Wert(new BinaryFormatter().Deserialize(stream), eigenschaft));
+            }
+            XElement kopie = XDocument.Load(daten).Root.Elements("centralStorageEngine").Single(x => (string)x.Element("docExt") == docExt);
+            using (var entpackt = new MemoryStream())
+            {
+                using (var gzip = new GZipStream(new MemoryStream(Convert.FromBase64String(kopie.Element("doc").Value)), CompressionMode.Decompress))
+                {
+                    gzip.CopyTo(entpackt);
+                }
+                Assert.Equal(File.ReadAllBytes(pfad), entpackt.ToArray());
+            }
+        }
+
+        private static object Wert(object einstellung, string eigenschaft)
+        {
+            return einstellung.GetType().GetProperty(eigenschaft).GetValue(einstellung);
+        }
+
+        /// <summary>A missing settings file is reported when the window loads its settings.</summary>
+        [Theory]
+        [InlineData("datev", "Bitte nehmen Sie erst die Grundeinstellungen für den Datev Export vor")]
+        [InlineData("kontenrahmen", "Bitte nehmen Sie erst die Grundeinstellungen des Kontenrahmens vor")]
+        [InlineData("config", "Bitte nehmen Sie erst die Grundeinstellungen der SmartConfig vor")]
+        public void FehlendeEinstellungsdatei_GibtMeldung(string fehlt, string meldung)
+        {
+            Umgebung.Daten(Testdaten.ZweiVeranstalter);
+            PropertiesForDatev datev = Umgebung.Datev();
+            datev.NutzeSmartConfig = true;
+            Umgebung.Einstellungen(fehlt == "datev" ? null : datev, fehlt == "kontenrahmen" ? null : Umgebung.Kontenrahmen(), fehlt == "config" ? null : new BuchungsstapelConfig());
+            using (var dialoge = new Dialoge())
+            using (var fenster = Umgebung.Fenster())
+            {
+                Assert.Equal(meldung, dialoge.Meldungen.First());
+            }
+        }
+
+        /// <summary>
+        /// Choosing a year fills the twelve months and shows that year's first and last day;
+        /// choosing a month shows the month's period and its unprocessed entries.
+        /// </summary>
+        [Fact]
+        public void JahrUndMonat_ZeigenIhrenZeitraum()
+        {
+            Umgebung.Daten(Testdaten.ZweiVeranstalter + Testdaten.Rechnung(4, 3, 1, 1003, "2023-12-15"));
+            Umgebung.Einstellungen(Umgebung.Datev(), Umgebung.Kontenrahmen());
+            using (var dialoge = new Dialoge())
+            using (var fenster = Umgebung.Fenster())
+            {
+                var label = Umgebung.Feld<Label>(fenster, "labelControl1");
+                var monate = Umgebung.Feld<ComboBox>(fenster, "cboBuchungsMonat");
+                Assert.Contains("15.12.2023", label.Text);
+                Umgebung.Feld<ComboBox>(fenster, "cboBuchungsJahre").SelectedItem = "2024";
+                Assert.Equal(12, monate.Items.Count);
+                Assert.Equal("Januar", monate.Items[0]);
+                Assert.Equal("<b>erster Tag: </b> 05.01.2024</br></br><b>letzter Tag: </b>20.01.2024</br></br><b>unverarbeitete Buchungen: </b>4", label.Text);
+                monate.SelectedItem = "Januar";
+                Assert.Equal("<b>erster Tag: </b> 01.01.2024</br></br><b>letzter Tag: </b>31.01.2024</br></br><b>unverarbeitete Buchungen: </b>3", label.Text);
+                Assert.Empty(dialoge.Meldungen);
+            }
+        }
+    }
+}
