@@ -439,12 +439,12 @@ namespace DatevSchnittstelle
                                         {
                                             var zeitdatumVon = q.Min(x => x.StartTime);
                                             // The due date is the course start minus the general
-                                            // due period. It is kept only if it falls before the
-                                            // document date; otherwise the due date is the
+                                            // due period. It is kept unless it falls before the
+                                            // document date; then the due date is the
                                             // document date plus the alternative period.
                                             var faelligkeit = zeitdatumVon.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
                                             DateTime faelligkeitNormalTermin;
-                                            if (faelligkeit < cT.dokErstelltAm)
+                                            if (faelligkeit >= cT.dokErstelltAm)
                                             { 
                                                 faelligkeitNormalTermin = zeitdatumVon.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
                                             }
@@ -873,7 +873,7 @@ namespace DatevSchnittstelle
                                             var zeitdatumVon = q.Min(x => x.StartTime);
                                             var faelligkeit = zeitdatumVon.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
                                             DateTime faelligkeitNormalTermin;
-                                            if (faelligkeit < cT.dokErstelltAm)
+                                            if (faelligkeit >= cT.dokErstelltAm)
                                             {
                                                 faelligkeitNormalTermin = zeitdatumVon.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
                                             }
@@ -1204,7 +1204,7 @@ namespace DatevSchnittstelle
                                             var zeitdatumVon = q.Min(x => x.StartTime);
                                             var faelligkeit = zeitdatumVon.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
                                             DateTime faelligkeitNormalTermin;
-                                            if (faelligkeit < cT.dokErstelltAm)
+                                            if (faelligkeit >= cT.dokErstelltAm)
                                             {
                                                 faelligkeitNormalTermin = zeitdatumVon.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
                                             }
@@ -1609,7 +1609,7 @@ namespace DatevSchnittstelle
                                             var zeitdatumVon = q.Min(x => x.StartTime);
                                             var faelligkeit = zeitdatumVon.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
                                             DateTime faelligkeitNormalTermin;
-                                            if (faelligkeit < cT.dokErstelltAm)
+                                            if (faelligkeit >= cT.dokErstelltAm)
                                             {
                                                 faelligkeitNormalTermin = zeitdatumVon.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
                                             }

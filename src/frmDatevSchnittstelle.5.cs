@@ -518,7 +518,7 @@ namespace DatevSchnittstelle
 												// used.
 												DateTime faelligkeitVorKurs = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
 												DateTime stichtag;
-												if (faelligkeitVorKurs < cashTermin.dokErstelltAm)
+												if (faelligkeitVorKurs >= cashTermin.dokErstelltAm)
 												{
 													stichtag = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
 												}
@@ -1059,7 +1059,7 @@ namespace DatevSchnittstelle
 													select x.StartTime).Min<DateTime>();
 												DateTime faelligkeitVorKurs = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
 												DateTime stichtag;
-												if (faelligkeitVorKurs < cashTermin.dokErstelltAm)
+												if (faelligkeitVorKurs >= cashTermin.dokErstelltAm)
 												{
 													stichtag = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
 												}
@@ -1493,7 +1493,7 @@ namespace DatevSchnittstelle
 													select x.StartTime).Min<DateTime>();
 												DateTime faelligkeitVorKurs = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
 												DateTime stichtag;
-												if (faelligkeitVorKurs < stornoTermin.dokErstelltAm)
+												if (faelligkeitVorKurs >= stornoTermin.dokErstelltAm)
 												{
 													stichtag = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
 												}
@@ -1997,7 +1997,7 @@ namespace DatevSchnittstelle
 													select x.StartTime).Min<DateTime>();
 												DateTime faelligkeitVorKurs = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
 												DateTime stichtag;
-												if (faelligkeitVorKurs < stornoTermin.dokErstelltAm)
+												if (faelligkeitVorKurs >= stornoTermin.dokErstelltAm)
 												{
 													stichtag = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
 												}
