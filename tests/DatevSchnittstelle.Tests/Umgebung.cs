@@ -122,7 +122,9 @@ namespace DatevSchnittstelle.Tests
                     }
                     else
                     {
-                        if (Datei != null) form.Controls.OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = Datei;
+                        // a full path, as the dialog would otherwise open the folder it used last
+                        ComboBox name = form.Controls.OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox));
+                        name.Text = Datei ?? Path.Combine(Environment.CurrentDirectory, name.Text);
                         form.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
                     }
                 }
