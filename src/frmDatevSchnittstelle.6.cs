@@ -488,7 +488,7 @@ namespace DatevSchnittstelle
                                         // A payment already marked as transferred is never
                                         // exported again, so a second run with marking does not
                                         // book it twice.
-                                        if (c3.isTransferedToAccounting == false && c3.dateOfPayment >= dateMin && c3.dateOfPayment <= dateMax)
+                                        if (c3.isTransferedToAccounting == false && c3.dateOfPayment >= dateMinThisYear && c3.dateOfPayment <= dateMaxThisYear)
                                         {
                                             Buchungsstapel bu = new Buchungsstapel();
                                             bu.Umsatz = getCurVal(c3.payedAmount);
@@ -497,7 +497,7 @@ namespace DatevSchnittstelle
                                             // An account that cannot be resolved falls back to
                                             // "1200", so the line never has an empty account.
                                             if (bu.Konto == string.Empty) { bu.Konto = "1200"; }
-                                            bu.Belegdatum = belegdatum;
+                                            bu.Belegdatum = c3.dateOfPayment.ToString("ddMM");
                                             bu.Belegfeld1 = belegfeld1;
                                             // This truncates the variables declared outside the
                                             // payment loop. Once shortened, they stay shortened

@@ -172,12 +172,13 @@ namespace DatevSchnittstelle
                     var zuZahlenDiff = cash.GetOpenAmountOfSpecificInvoice();
 
 
-                    // Entries are closed one after another while their open amount is larger than
-                    // the running sum plus their own amount. The first entry that fails this test
-                    // gets a partial payment instead.
-                    if ((zuZahlenDiff >money + cashBetrag ))
+                    // Entries are closed one after another while the booking covers the running
+                    // sum plus their own amount. The first entry that fails this test gets the
+                    // rest of the booking as a partial payment instead.
+                    if ((Datensatz.Betrag >= money + cashBetrag ))
                     {
                         money += cashBetrag;
+                        cash.inBuchhaltungUebertragenKasse = true;
                         cash.isProcessedCashTermine = true;
                         cash.bezahltAm = Datensatz.valutaDate;
                         cash.paymentManuallyDocumented = false;
@@ -211,9 +212,7 @@ namespace DatevSchnittstelle
                             status.dateOfPayment = Datensatz.valutaDate;
                             status.documentationByUser = Datenbank.Login.frm_login.Instance().User;
                             status.isTransferedToAccounting = true;
-                            // Each partial entry records the whole booking amount, not the share
-                            // applied to this entry.
-                            status.payedAmount = Datensatz.Betrag;
+                            status.payedAmount = Datensatz.Betrag - money;
                             status.usedAccount = Datensatz.BuchungsKonto;
                             paymentList.Data.Add(status);
                             cash.setPaymentAmountStatusList(paymentList);
@@ -231,7 +230,7 @@ namespace DatevSchnittstelle
                                 status.dateOfPayment = Datensatz.valutaDate;
                                 status.documentationByUser = Datenbank.Login.frm_login.Instance().User;
                                 status.isTransferedToAccounting = true;
-                                status.payedAmount = Datensatz.Betrag;
+                                status.payedAmount = Datensatz.Betrag - money;
                                 status.usedAccount = Datensatz.BuchungsKonto;
                                 status.additionalDescription = "Restbetrag";
                                 cash.isProcessedCashTermine = true;
@@ -245,6 +244,7 @@ namespace DatevSchnittstelle
                                 cash.Save();
                             }
                         }
+                        break;
                     }
                 }
             }
