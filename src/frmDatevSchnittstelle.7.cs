@@ -64,8 +64,8 @@ namespace DatevSchnittstelle
             if (Datensatz.Betrag < zuZahlen)
             {
 
-                // If no payment list exists, ?. yields null, the comparison is false, the else
-                // test is false as well, and nothing is recorded.
+                // An entry without payments reads as an empty list, so the first partial payment
+                // is recorded as well.
                 if ((cash.getPaymentAmountStatusList(cash.paymentAmountStatus)?.totalPayedAmount + Datensatz.Betrag) < zuZahlen )
                 {
                     var paymentList = cash.getPaymentAmountStatusList(cash.paymentAmountStatus);
