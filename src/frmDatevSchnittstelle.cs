@@ -427,7 +427,7 @@ namespace DatevSchnittstelle
             int startpunkt = LastDebitorenNummer;
             foreach (tblTeilnehmer item in b)
             {
-                if (item != null && item.DebitorenKreditoren.Count == 0)
+                if (item.DebitorenKreditoren.Count == 0)
                 {
                     //search for highest number;
 

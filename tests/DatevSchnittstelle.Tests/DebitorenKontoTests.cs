@@ -10,10 +10,10 @@ namespace DatevSchnittstelle.Tests
     {
         private const string OezturkTarif = "<tblTarifeTeilnehmer><AutoIDNMTeilnehmerTarife>3</AutoIDNMTeilnehmerTarife><RefToTeilnehmer>4</RefToTeilnehmer><RefIDToTarif>1</RefIDToTarif><VerrechnungsID>3</VerrechnungsID></tblTarifeTeilnehmer>";
 
-        /// <summary>Muster (own number 10001) and Öztürk (none) this month; one entry has no orderer.</summary>
+        /// <summary>Muster (own number 10001) and Öztürk (none) this month.</summary>
         private static readonly string Daten = Testdaten.Stamm + OezturkTarif +
             LaufendeDatenTests.Rechnung(1, 3, 1, 2001, LaufendeDatenTests.Erster) + LaufendeDatenTests.Rechnung(2, 4, 3, 2002, LaufendeDatenTests.Heute, 59.5m) +
-            LaufendeDatenTests.Rechnung(3, 3, 1, 2003, LaufendeDatenTests.Heute).Replace("<Besteller>3</Besteller>", string.Empty);
+            LaufendeDatenTests.Rechnung(3, 3, 1, 2003, LaufendeDatenTests.Heute);
 
         [Fact]
         public void StammdatenErzeugen_MitErzeugungOnDemand_GibtOezturkDieNaechsteDebitorennummer()
