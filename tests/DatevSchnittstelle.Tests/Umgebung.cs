@@ -110,6 +110,9 @@ namespace DatevSchnittstelle.Tests
 
         public Dialoge()
         {
+            // Mono's file dialog opens the folder it used last (kept in ~/.mono/mwf_config) and
+            // cannot leave one that no longer exists: each answerer starts the dialogs afresh.
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "mwf_config"));
             timer.Tick += (s, e) =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.GetType().Assembly == typeof(Form).Assembly).ToList())
@@ -125,7 +128,9 @@ namespace DatevSchnittstelle.Tests
                         // a full path, as the dialog would otherwise open the folder it used last
                         ComboBox name = form.Controls.OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox));
                         name.Text = Datei ?? Path.Combine(Environment.CurrentDirectory, name.Text);
-                        form.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+                        // clicked after this tick, so that the next tick answers what the click opens
+                        Button knopf = form.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open");
+                        form.BeginInvoke((Action)knopf.PerformClick);
                     }
                 }
             };
