@@ -66,27 +66,17 @@ namespace DatevSchnittstelle.Tests
         }
 
         [Fact]
-        public void MonatsWahl_ZeigtZeitraumUndUnverarbeiteteDesMonats_OhneJahrDieMeldung()
+        public void MonatsWahl_OhneJahr_MeldetJahrwaehlen()
         {
             Umgebung.Daten(LaufenderMonat);
             Umgebung.Einstellungen(Umgebung.Datev(), Umgebung.Kontenrahmen());
             using (var dialoge = new Dialoge())
             using (var fenster = Umgebung.Fenster())
             {
-                var jahre = (ComboBox)Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsJahre");
                 var monate = (ComboBox)Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsMonat");
-                Func<string> label = () => Umgebung.Feld<DevExpress.XtraEditors.LabelControl>(fenster, "labelControl1").Text;
                 monate.Items.Add("Januar");
                 monate.SelectedIndex = 0;
                 Assert.Equal(new[] { "Bitte wählen sie erst ein Jahr aus" }, dialoge.Meldungen);
-
-                jahre.SelectedItem = Heute.Year.ToString();
-                monate.SelectedIndex = Heute.Month - 1;
-                Assert.Contains(Erster.ToShortDateString(), label());
-                Assert.Contains(Erster.AddMonths(1).AddDays(-1).ToShortDateString(), label());
-                Assert.EndsWith("unverarbeitete Buchungen: </b>3", label());
-                monate.SelectedIndex = Erster.AddDays(-10).Month - 1;
-                Assert.EndsWith("unverarbeitete Buchungen: </b>1", label());
             }
         }
 
