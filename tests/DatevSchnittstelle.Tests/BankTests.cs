@@ -14,7 +14,7 @@ namespace DatevSchnittstelle.Tests
         /// <summary>An invoice entry of 10.01.2024 with extra properties.</summary>
         static string Eintrag(int id, int besteller, int tarif, int gruppe, string extra = "", decimal brutto = 119m)
         {
-            return Testdaten.Rechnung(id, besteller, tarif, gruppe, "2024-01-10", brutto).Replace("</tblCashTermine>", extra + "</tblCashTermine>");
+            return Testdaten.Rechnung(id, besteller, tarif, gruppe, "2024-01-10", brutto, 1, extra);
         }
 
         static tblCashTermine Termin(int id)

@@ -13,12 +13,9 @@ namespace DatevSchnittstelle.Tests
     {
         public static readonly DateTime Heute = DateTime.Today, Erster = new DateTime(Heute.Year, Heute.Month, 1);
 
-        /// <summary>An invoice entry that the export takes (docID above 1), of organiser ver.</summary>
         public static string Rechnung(int id, int besteller, int tarif, int gruppe, DateTime datum, decimal brutto = 119m, int ver = 1)
         {
-            return Testdaten.Rechnung(id, besteller, tarif, gruppe, datum.ToString("yyyy-MM-dd"), brutto)
-                .Replace("<processedSpecialESR>", "<docID>5</docID><processedSpecialESR>")
-                .Replace("<VeranstalterAdresse>1<", "<VeranstalterAdresse>" + ver + "<");
+            return Testdaten.Rechnung(id, besteller, tarif, gruppe, datum.ToString("yyyy-MM-dd"), brutto, ver);
         }
 
         /// <summary>Muster and Zander this month (Zander also for organiser 2), Muster last month.</summary>

@@ -11,13 +11,6 @@ namespace DatevSchnittstelle.Tests
     /// <summary>PreCheck and Schnittstelle zurücksetzen.</summary>
     public class PreCheckUndResetTests
     {
-        /// <summary>An invoice entry of 10.01.2024 that the month's batch takes (docID above 1).</summary>
-        static string Eintrag(int id, int besteller, int tarif, int gruppe, int veranstalter = 1)
-        {
-            return Testdaten.Rechnung(id, besteller, tarif, gruppe, "2024-01-10")
-                .Replace("<VeranstalterAdresse>1<", "<VeranstalterAdresse>" + veranstalter + "<").Replace("</tblCashTermine>", "<docID>5</docID></tblCashTermine>");
-        }
-
         static void Januar2024(frmDatevSchnittstelle fenster)
         {
             ((ComboBox)Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsJahre")).SelectedItem = "2024";
@@ -33,7 +26,7 @@ namespace DatevSchnittstelle.Tests
         [InlineData(true, "Bitte überprüfen Sie die Erlöskonten und Kostenstellen in der Kursplanung")]
         public void PreCheck_MeldetFehlendeErloeskontenOderKostenstellen(bool mitVeranstalter2, string meldung)
         {
-            Umgebung.Daten(Testdaten.Stamm + Eintrag(1, 3, 1, 1001) + (mitVeranstalter2 ? Eintrag(2, 5, 2, 1002, 2) : ""));
+            Umgebung.Daten(Testdaten.Stamm + Testdaten.Rechnung(1, 3, 1, 1001, "2024-01-10") + (mitVeranstalter2 ? Testdaten.Rechnung(2, 5, 2, 1002, "2024-01-10", 119m, 2) : ""));
             var datev = Umgebung.Datev();
             datev.VersionOfk3ExportOptions = PropertiesForDatev.k3ToDatevVersion.specificSetupWithCustomerOverriteRules;
             var kontenrahmen = Umgebung.Kontenrahmen();
@@ -54,7 +47,7 @@ namespace DatevSchnittstelle.Tests
         [Fact]
         public void SchnittstelleZuruecksetzen_AbDatumWirdWiederExportiert_OhneDatumMeldung()
         {
-            Umgebung.Daten(Testdaten.Stamm + Eintrag(1, 3, 1, 1001) + Eintrag(2, 5, 2, 1002));
+            Umgebung.Daten(Testdaten.Stamm + Testdaten.Rechnung(1, 3, 1, 1001, "2024-01-10") + Testdaten.Rechnung(2, 5, 2, 1002, "2024-01-10"));
             Umgebung.Einstellungen(Umgebung.Datev(), Umgebung.Kontenrahmen());
             string ziel = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "datev-ziel-" + Guid.NewGuid().ToString("N"))).FullName;
             using (var dialoge = new Dialoge())

@@ -17,16 +17,16 @@ namespace DatevSchnittstelle.Tests
             "<tblTarifeTeilnehmer><AutoIDNMTeilnehmerTarife>1</AutoIDNMTeilnehmerTarife><RefToTeilnehmer>3</RefToTeilnehmer><RefIDToTarif>1</RefIDToTarif><FromDate>2024-01-01</FromDate><ToDate>2024-03-31</ToDate><VerrechnungsID>1</VerrechnungsID></tblTarifeTeilnehmer>" +
             "<tblTarifeTeilnehmer><AutoIDNMTeilnehmerTarife>2</AutoIDNMTeilnehmerTarife><RefToTeilnehmer>5</RefToTeilnehmer><RefIDToTarif>1</RefIDToTarif><FromDate>2024-01-01</FromDate><ToDate>2024-03-31</ToDate><VerrechnungsID>2</VerrechnungsID></tblTarifeTeilnehmer>";
 
-        /// <summary>One invoice entry of January 2024 (gross 119,00, 19 % VAT).</summary>
-        public static string Rechnung(int id, int besteller, int tarif, int gruppe, string datum, decimal brutto = 119m)
+        /// <summary>An invoice entry that the exports take (docID above 1), gross brutto at 19 % VAT, of organiser veranstalter, with extra properties.</summary>
+        public static string Rechnung(int id, int besteller, int tarif, int gruppe, string datum, decimal brutto = 119m, int veranstalter = 1, string extra = "")
         {
             decimal netto = decimal.Round(brutto / 1.19m, 2);
             return "<tblCashTermine><AutoIDCashTermin>" + id + "</AutoIDCashTermin><ReferenzTeilnehmerTarif>" + tarif + "</ReferenzTeilnehmerTarif><Besteller>" + besteller +
-                "</Besteller><VeranstalterAdresse>1</VeranstalterAdresse><CashBetrag>" + brutto.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+                "</Besteller><VeranstalterAdresse>" + veranstalter + "</VeranstalterAdresse><docID>5</docID><CashBetrag>" + brutto.ToString(System.Globalization.CultureInfo.InvariantCulture) +
                 "</CashBetrag><Ausfuehrungstermin>" + datum + "</Ausfuehrungstermin><dokErstelltAm>" + datum + "</dokErstelltAm><dateCreateCashTermine>" + datum +
                 "</dateCreateCashTermine><processedSpecialESR>true</processedSpecialESR><GroupForSummaryInt>" + gruppe + "</GroupForSummaryInt><ProcessIDCashTermine>RE</ProcessIDCashTermine><UmsatzsteuerDetailBetraege>19:" +
                 netto.ToString(System.Globalization.CultureInfo.InvariantCulture) + "</UmsatzsteuerDetailBetraege><InvoiceTotalValues>Total:" + brutto.ToString(System.Globalization.CultureInfo.InvariantCulture) +
-                "</InvoiceTotalValues><repGuid>" + System.Guid.NewGuid() + "</repGuid></tblCashTermine>";
+                "</InvoiceTotalValues><repGuid>" + System.Guid.NewGuid() + "</repGuid>" + extra + "</tblCashTermine>";
         }
 
         public static readonly string ZweiVeranstalter = Stamm +
