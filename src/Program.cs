@@ -23,6 +23,8 @@ namespace DatevSchnittstelle
                     new XPQuery<tblTeilnehmer>(XpoDefault.Session).FirstOrDefault(x => x.isVeranstalter && x.DisplayName == args[1]);
             }
             Application.EnableVisualStyles();
+            // as WinForms on Windows does: an exception in a handler is shown and the window stays open
+            Application.ThreadException += (sender, e) => MessageBox.Show(e.Exception.Message);
             Application.Run(new frmDatevSchnittstelle());
         }
     }
