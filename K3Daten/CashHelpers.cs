@@ -6,16 +6,12 @@ using DevExpress.Xpo;
 
 namespace K3Daten
 {
-    /// <summary>
-    /// Hilfen rund um die Kasse.
-    /// </summary>
     public static class CashHelpers
     {
         /// <summary>
-        /// Nächste freie Debitorennummer im Bereich zwischen first und last (die Reihenfolge der
-        /// Grenzen ist gleich): die höchste im Bereich vergebene Nummer plus 1, ohne vergebene die
-        /// untere Grenze; ist das Ende des Bereichs erreicht, die kleinste freie Nummer darin.
-        /// 0, wenn der Bereich voll ist.
+        /// Next free debtor number in the range between first and last (in either order): the
+        /// highest number taken in the range plus 1, or the lower bound if none is taken; once
+        /// the end of the range is reached, the smallest free number in it. 0 if the range is full.
         /// </summary>
         public static int DebitorenNummernCheck(int first, int last)
         {

@@ -3,9 +3,9 @@ using System.Xml.Serialization;
 namespace K3Daten
 {
     /// <summary>
-    /// Extrakosten eines Kasseneintrags (tblCashTermine.ExtraKostenTabelle), als XML gespeichert:
+    /// Extra costs of a cash entry (tblCashTermine.ExtraKostenTabelle), stored as XML:
     /// &lt;DocumentElement&gt;&lt;ExtraKostenTabelle&gt;&lt;ErloesKonto&gt;8400&lt;/ErloesKonto&gt;&lt;Umsatzsteuer&gt;19&lt;/Umsatzsteuer&gt;&lt;/ExtraKostenTabelle&gt;&lt;/DocumentElement&gt;
-    /// (eine ExtraKostenTabelle je Zeile; weitere Elemente einer Zeile werden überlesen).
+    /// (one ExtraKostenTabelle per row; other elements of a row are skipped).
     /// </summary>
     [XmlRoot("DocumentElement")]
     public class DocumentElementExtraKosten
@@ -15,13 +15,13 @@ namespace K3Daten
     }
 
     /// <summary>
-    /// Eine Zeile der Extrakosten.
+    /// One row of the extra costs.
     /// </summary>
     public class DocumentElementExtraKostenExtraKostenTabelle
     {
         public string ErloesKonto { get; set; }
 
-        /// <summary>Umsatzsteuersatz in Prozent.</summary>
+        /// <summary>VAT rate in percent.</summary>
         public decimal Umsatzsteuer { get; set; }
     }
 }

@@ -11,14 +11,14 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Hilfsfunktionen: Umsatzsteuertabelle, Extrakosten, DATEV-Zeilen, Buchungsstapelnummer.
+    /// Helpers: VAT table, extra costs, DATEV lines, booking batch number.
     /// </summary>
     public static class Helpers
     {
         /// <summary>
-        /// Leere Umsatzsteuertabelle mit den Spalten UST (Satz in Prozent), NettoBetrag, USTBetrag
-        /// und BruttoBetrag, alle decimal. Texte, die in eine Spalte geschrieben werden, liest die
-        /// Tabelle mit Punkt als Dezimalzeichen (Locale InvariantCulture).
+        /// Empty VAT table with the columns UST (rate in percent), NettoBetrag, USTBetrag and
+        /// BruttoBetrag, all decimal. Text written into a column is read with a dot as decimal
+        /// separator (Locale InvariantCulture).
         /// </summary>
         public static DataTable createdtUmsatzsteuer()
         {
@@ -32,10 +32,10 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Fügt der Tabelle einen Betrag zum Steuersatz ust (Prozent) hinzu; gibt es den Satz schon,
-        /// werden Netto, Steuer und Brutto zu dieser Zeile addiert. betragIstNetto: der Betrag ist
-        /// netto (sonst brutto). ustBetrag: die Steuer, wenn sie schon feststeht (sonst wird sie
-        /// gerechnet, ungerundet; gerundet wird beim Schreiben der Buchung).
+        /// Adds an amount at the VAT rate ust (percent) to the table; if the rate is already there,
+        /// net, tax and gross are added to that row. betragIstNetto: the amount is net (otherwise
+        /// gross). ustBetrag: the tax if it is already known (otherwise it is calculated,
+        /// unrounded; rounding happens when the booking is written).
         /// </summary>
         public static DataTable addRowdtUmsatzsteuer(DataTable dt, decimal betrag, decimal ust, bool betragIstNetto, decimal? ustBetrag = null)
         {
@@ -78,12 +78,12 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Liest die Umsatzsteueraufteilung eines Eintrags (tblCashTermine.UmsatzsteuerDetailBetraege):
-        /// je Steuersatz "UST:Netto" oder "UST:Netto:USTBetrag", durch ';' getrennt, Punkt oder Komma
-        /// als Dezimalzeichen, z.B. "19:100.00;7:46.73". Ein Satz, der mehrfach vorkommt, ergibt eine
-        /// Zeile. Die Tabelle hat die Spalten von createdtUmsatzsteuer; UST ist decimal, die Beträge
-        /// stehen als Text mit Punkt als Dezimalzeichen darin ("100.00"), so dass sie unabhängig von
-        /// der Kultur mit InvariantCulture gelesen werden. Leerer Text: leere Tabelle.
+        /// Reads the VAT split of an entry (tblCashTermine.UmsatzsteuerDetailBetraege): per rate
+        /// "UST:Netto" or "UST:Netto:USTBetrag", separated by ';', with dot or comma as decimal
+        /// separator, e.g. "19:100.00;7:46.73". A rate that occurs more than once gives one row.
+        /// The table has the columns of createdtUmsatzsteuer; UST is decimal, the amounts are text
+        /// with a dot as decimal separator ("100.00"), so they are read with InvariantCulture
+        /// whatever the culture. Empty text: empty table.
         /// </summary>
         public static DataTable getdtUmsatzsteuerFromString(string s)
         {
@@ -127,8 +127,8 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Liest die Extrakosten eines Eintrags (XML, siehe DocumentElementExtraKosten). Leerer Text:
-        /// keine Extrakosten.
+        /// Reads the extra costs of an entry (XML, see DocumentElementExtraKosten). Empty text: no
+        /// extra costs.
         /// </summary>
         public static DocumentElementExtraKosten getExtrakostenFromSTring(string s)
         {
@@ -149,9 +149,8 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Zerlegt eine Zeile einer DATEV-CSV-Datei an ';' in ihre Felder. Ein Feld in
-        /// Anführungszeichen darf ';' enthalten; die umschließenden Anführungszeichen fallen weg,
-        /// verdoppelte ("") stehen für eines.
+        /// Splits a line of a DATEV CSV file at ';' into its fields. A field in double quotes may
+        /// contain ';'; the enclosing quotes are dropped, a doubled quote ("") stands for one.
         /// </summary>
         public static List<string> convertToList(string line)
         {
@@ -203,8 +202,8 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Nächste freie Buchungsstapelnummer: die höchste vergebene BuchhaltungsstapelNummer plus 1
-        /// (1, wenn noch kein Stapel vergeben ist).
+        /// Next free booking batch number: the highest BuchhaltungsstapelNummer in use plus 1 (1 if
+        /// no batch number is in use yet).
         /// </summary>
         public static int getBuchhaltungsstapelNummer(Session session)
         {
@@ -216,10 +215,10 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Umsatzsteuersatz in Prozent ohne nachgestellte Nullen (19, 7, 0), so wie die
-        /// Erlöskontenzuordnung ihn als Text erwartet. Ein Satz zwischen 0 und 1 gilt als Anteil
-        /// (0.19 = 19 %). Die Sätze gelten für jeden Veranstalter gleich; veranstalter nennt den
-        /// Veranstalter, dessen Kurs der Satz gehört.
+        /// VAT rate in percent without trailing zeros (19, 7, 0), as the revenue account mapping
+        /// expects it as text. A rate between 0 and 1 counts as a fraction (0.19 = 19 %). The rates
+        /// are the same for every organiser; veranstalter names the organiser whose course the
+        /// rate belongs to.
         /// </summary>
         public static decimal vatTranslator(this decimal vat, tblTeilnehmer veranstalter)
         {
@@ -232,7 +231,7 @@ namespace K3Daten
 
         private static decimal Normalisieren(decimal wert)
         {
-            // Teilen durch 1.000... entfernt die nachgestellten Nullen: 19.00 wird 19.
+            // Dividing by 1.000... removes the trailing zeros: 19.00 becomes 19.
             return wert / 1.0000000000000000000000000000m;
         }
 

@@ -5,13 +5,13 @@ using System.Globalization;
 namespace K3Daten
 {
     /// <summary>
-    /// Eine Summenzeile der gedruckten Rechnung.
+    /// One total line of the printed invoice.
     /// </summary>
     public class InvoiceTotalValuesOnDocument
     {
         public enum lineType
         {
-            /// <summary>Rechnungsendbetrag (brutto).</summary>
+            /// <summary>Invoice total (gross).</summary>
             Total
         }
 
@@ -20,9 +20,9 @@ namespace K3Daten
     }
 
     /// <summary>
-    /// Die Summenzeilen einer gedruckten Rechnung (tblCashTermine.InvoiceTotalValues).
-    /// Textform: "Zeilenart:Brutto" je Zeile, durch ';' getrennt, Punkt als Dezimalzeichen,
-    /// z.B. "Total:119.00".
+    /// The total lines of a printed invoice (tblCashTermine.InvoiceTotalValues).
+    /// Text form: "LineType:BruttoValue" per line, separated by ';', dot as decimal separator,
+    /// e.g. "Total:119.00".
     /// </summary>
     public class InvoiceTotalValuesOnDocumentCollection
     {

@@ -4,12 +4,12 @@ using System.Windows.Forms;
 namespace K3Daten
 {
     /// <summary>
-    /// Übersetzung der Fenstertexte.
+    /// Window text translation.
     /// </summary>
     public static class LocalizeExtension
     {
         /// <summary>
-        /// Übersetzt die Texte des Fensters c in die Sprache des Benutzers.
+        /// Translates the texts of the window c into the user's language.
         /// </summary>
         public static void LocalizeNow(this Control c)
         {

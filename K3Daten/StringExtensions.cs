@@ -3,13 +3,13 @@ using System.Text;
 namespace K3Daten
 {
     /// <summary>
-    /// Texthilfen für die Felder der DATEV-Dateien.
+    /// Text helpers for DATEV file fields.
     /// </summary>
     public static class StringExtensions
     {
         /// <summary>
-        /// Schreibt die Umlaute aus: ä→ae, ö→oe, ü→ue, Ä→Ae, Ö→Oe, Ü→Ue, ß→ss (ẞ→SS).
-        /// null ergibt einen leeren Text.
+        /// Spells out umlauts: ä→ae, ö→oe, ü→ue, Ä→Ae, Ö→Oe, Ü→Ue, ß→ss (ẞ→SS).
+        /// null gives an empty text.
         /// </summary>
         public static string Umlaute(this string s)
         {
@@ -23,10 +23,10 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Lässt nur Zeichen stehen, die DATEV in Beleg- und Textfeldern annimmt: die Buchstaben
-        /// A-Z und a-z, die Ziffern, das Leerzeichen und $ &amp; % * + - / (so wie die Belegfelder
-        /// sie erlauben). Alles andere, auch Anführungszeichen, Semikolon, Zeilenumbruch und
-        /// Umlaute (vorher Umlaute() anwenden), fällt weg. null ergibt einen leeren Text.
+        /// Keeps only characters DATEV accepts in document and text fields: the letters A-Z and
+        /// a-z, the digits, the space and $ &amp; % * + - / (as the document fields allow them).
+        /// Everything else, including quotes, semicolon, line break and umlauts (apply Umlaute()
+        /// first), is dropped. null gives an empty text.
         /// </summary>
         public static string replaceUnSupportedSigns(this string s)
         {

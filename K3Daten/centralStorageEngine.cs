@@ -3,8 +3,8 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Ablage von Dateien in der Datenbank (hier: die Einstellungsdateien der DATEV-Schnittstelle,
-    /// gzip-komprimiert, siehe streamHelper.convertToCompressedByte).
+    /// Files stored in the database (here: the settings files of the DATEV interface,
+    /// gzip-compressed, see streamHelper.convertToCompressedByte).
     /// </summary>
     public class centralStorageEngine : XPBaseObject
     {

@@ -7,12 +7,12 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Suchen von Datensätzen nach Schlüssel oder Nummer. Ohne angegebene Session wird in
-    /// XpoDefault.Session gesucht; dort schreibt Save() sofort.
+    /// Looks up records by key or number. Without a given Session the lookup uses
+    /// XpoDefault.Session, where Save() writes at once.
     /// </summary>
     public static class dbLookUp
     {
-        /// <summary>Kasseneintrag mit der AutoIDCashTermin id (als Text), null wenn es keinen gibt.</summary>
+        /// <summary>Cash entry with the AutoIDCashTermin id (as text), null if there is none.</summary>
         public static tblCashTermine getCashTerminByID(string id)
         {
             int nummer;
@@ -23,19 +23,19 @@ namespace K3Daten
             return getCashTerminByID(nummer, XpoDefault.Session);
         }
 
-        /// <summary>Kasseneintrag mit der AutoIDCashTermin id in session, null wenn es keinen gibt.</summary>
+        /// <summary>Cash entry with the AutoIDCashTermin id in session, null if there is none.</summary>
         public static tblCashTermine getCashTerminByID(int id, Session session)
         {
             return new XPQuery<tblCashTermine>(session).FirstOrDefault(x => x.AutoIDCashTermin == id);
         }
 
-        /// <summary>Teilnehmer mit der TNID id, null wenn es keinen gibt.</summary>
+        /// <summary>Participant with the TNID id, null if there is none.</summary>
         public static tblTeilnehmer getTeilnehmerByID(int id)
         {
             return new XPQuery<tblTeilnehmer>(XpoDefault.Session).FirstOrDefault(x => x.TNID == id);
         }
 
-        /// <summary>Eintrag mit der Debitorennummer nummer (Debitorennummer1), null wenn sie frei ist.</summary>
+        /// <summary>Entry with the debtor number nummer (Debitorennummer1), null if it is free.</summary>
         public static tblDebitorenKreditorenManagement getDebitorenNummer(string nummer, Session session)
         {
             if (string.IsNullOrWhiteSpace(nummer))
@@ -48,8 +48,8 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Alle Teilnehmertarife, deren VerrechnungsID der Tarif verrechnungsID ist (in dessen
-        /// Session); leer ohne Tarif.
+        /// All participant tariffs whose VerrechnungsID is verrechnungsID (in its Session);
+        /// empty without a tariff.
         /// </summary>
         public static List<tblTarifeTeilnehmer> getTarifByVerrechnungsID(tblTarifeTeilnehmer verrechnungsID)
         {
@@ -64,8 +64,8 @@ namespace K3Daten
     }
 
     /// <summary>
-    /// Kundenspezifische Suchen. Die DATEV-Schnittstelle braucht keine; die Klasse wird nur per
-    /// "using static" eingebunden.
+    /// Client-specific lookups. The DATEV interface needs none; the class is only pulled in by
+    /// "using static".
     /// </summary>
     public static class dbLookUpClientSpezifisch
     {

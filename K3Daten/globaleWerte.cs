@@ -3,7 +3,7 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Programmweite Werte: die Datenbankverbindung und ob Änderungen repliziert werden.
+    /// Program-wide values: the database connection and whether changes are replicated.
     /// </summary>
     public class globaleWerte
     {
@@ -18,17 +18,17 @@ namespace K3Daten
 
         public DbConnect dbConnect { get; } = new DbConnect();
 
-        /// <summary>Replikationseinträge schreiben (streamHelper.setReplikationsEintraege); aus, bis es gesetzt wird.</summary>
+        /// <summary>Write replication entries (streamHelper.setReplikationsEintraege); off until set.</summary>
         public bool nutzeReplikation { get; set; }
     }
 
     /// <summary>
-    /// Verbindung zur Datenbank, d.h. zu der Datendatei, die der Start gewählt hat
+    /// Connection to the database, i.e. to the data file chosen at start-up
     /// (XpoDefault.ConnectionString).
     /// </summary>
     public class DbConnect
     {
-        /// <summary>Neue UnitOfWork auf den gemeinsamen Datenbestand; CommitChanges schreibt ihn.</summary>
+        /// <summary>New UnitOfWork on the shared data store; CommitChanges writes it.</summary>
         public UnitOfWork GetNewUnitOfWork()
         {
             return new UnitOfWork();

@@ -7,14 +7,14 @@ using System.Text;
 namespace K3Daten
 {
     /// <summary>
-    /// Eine Einzel- bzw. Teilzahlung auf einen Kasseneintrag.
+    /// A single or partial payment on a cash entry.
     /// </summary>
     public class paymentAmountStatus
     {
         public DateTime dateOfPayment { get; set; }
         public decimal payedAmount { get; set; }
 
-        /// <summary>Konto, auf dem die Zahlung einging (leer = Kasse).</summary>
+        /// <summary>Account the payment came in on (empty = cash).</summary>
         public string usedAccount { get; set; }
 
         public bool isTransferedToAccounting { get; set; }
@@ -23,11 +23,11 @@ namespace K3Daten
     }
 
     /// <summary>
-    /// Die Einzelzahlungen eines Kasseneintrags (tblCashTermine.paymentAmountStatus).
-    /// Textform: eine Zahlung je Abschnitt, Abschnitte durch ';' getrennt, Felder durch '|':
-    /// Datum (yyyy-MM-dd)|Betrag (Punkt als Dezimalzeichen)|Konto|übertragen (true/false)|Benutzer|Zusatz,
-    /// z.B. "2024-02-05|50.00|1200|true|anna|;2024-02-20|69.00|1200|true|anna|Restbetrag".
-    /// In den Textfeldern stehen '%', '|' und ';' als %25, %7C und %3B.
+    /// The single payments of a cash entry (tblCashTermine.paymentAmountStatus).
+    /// Text form: one payment per section, sections separated by ';', fields by '|':
+    /// date (yyyy-MM-dd)|amount (dot as decimal separator)|account|transferred (true/false)|user|note,
+    /// e.g. "2024-02-05|50.00|1200|true|anna|;2024-02-20|69.00|1200|true|anna|Restbetrag".
+    /// In the text fields '%', '|' and ';' are written as %25, %7C and %3B.
     /// </summary>
     public class CPaymentAmountStatusList
     {
@@ -36,7 +36,6 @@ namespace K3Daten
 
         public List<paymentAmountStatus> Data { get; set; } = new List<paymentAmountStatus>();
 
-        /// <summary>Summe aller Zahlungen.</summary>
         public decimal totalPayedAmount => Data.Sum(x => x.payedAmount);
 
         internal static CPaymentAmountStatusList FromText(string text)

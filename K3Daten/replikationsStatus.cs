@@ -4,8 +4,8 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Ein Replikationseintrag: welcher Datensatz (repGuid) welcher Art sich wie geändert hat.
-    /// Wird nur geschrieben, wenn globaleWerte.nutzeReplikation gesetzt ist
+    /// A replication entry: which record (repGuid) of which kind changed, and how.
+    /// Written only if globaleWerte.nutzeReplikation is set
     /// (streamHelper.setReplikationsEintraege).
     /// </summary>
     public class replikationsStatus : XPBaseObject

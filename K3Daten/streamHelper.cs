@@ -6,14 +6,14 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Datei- und Datenstromhilfen.
+    /// File and stream helpers.
     /// </summary>
     public static class streamHelper
     {
         /// <summary>
-        /// Verzeichnis, aus dem die Programmbibliotheken geladen wurden (neben dem Programm; dort
-        /// liegt der Ordner datev\ mit den Einstellungsdateien). Genommen wird der ursprüngliche
-        /// Ort (CodeBase), nicht eine Schattenkopie.
+        /// Directory the program libraries were loaded from (next to the program; the folder
+        /// datev\ with the settings files is there). It is the original location (CodeBase),
+        /// not a shadow copy.
         /// </summary>
         public static string AssemblyDirectory
         {
@@ -27,7 +27,7 @@ namespace K3Daten
             }
         }
 
-        /// <summary>Liest die Datei path in einen MemoryStream (Position 0).</summary>
+        /// <summary>Reads the file path into a MemoryStream (position 0).</summary>
         public static MemoryStream CreateMemoryStream(string path)
         {
             MemoryStream ms = new MemoryStream();
@@ -39,7 +39,7 @@ namespace K3Daten
             return ms;
         }
 
-        /// <summary>Der ganze Inhalt von ms, gzip-komprimiert.</summary>
+        /// <summary>The whole content of ms, gzip-compressed.</summary>
         public static byte[] convertToCompressedByte(MemoryStream ms)
         {
             if (ms == null)
@@ -58,10 +58,10 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Hält fest, dass sich der Datensatz repGuid der Art klasse geändert hat (ein
-        /// replikationsStatus), aber nur, wenn globaleWerte.nutzeReplikation gesetzt ist. Mit session
-        /// wird der Eintrag dort angelegt und mit ihr gespeichert (eine UnitOfWork mit ihrem
-        /// CommitChanges); ohne session sofort in einer eigenen UnitOfWork.
+        /// Records that the record repGuid of kind klasse has changed (a replikationsStatus), but
+        /// only if globaleWerte.nutzeReplikation is set. With session the entry is created there
+        /// and saved with it (a UnitOfWork with its CommitChanges); without session at once in a
+        /// UnitOfWork of its own.
         /// </summary>
         public static void setReplikationsEintraege(replikationsStatus.propClass klasse, replikationsStatus.repStatus status, Guid repGuid, Session session = null)
         {

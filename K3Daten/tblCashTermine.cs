@@ -6,8 +6,8 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Ein Kassen- bzw. Rechnungsbetrag (Rate) eines Teilnehmertarifs. Alle Einträge mit derselben
-    /// GroupForSummaryInt bilden eine Rechnung (Rechnungsnummer = GroupForSummaryInt).
+    /// A cash or invoice amount (instalment) of a participant tariff. All entries with the same
+    /// GroupForSummaryInt form one invoice (invoice number = GroupForSummaryInt).
     /// </summary>
     public class tblCashTermine : XPBaseObject
     {
@@ -20,25 +20,24 @@ namespace K3Daten
         public tblTeilnehmer Besteller { get; set; }
         public tblTeilnehmer VeranstalterAdresse { get; set; }
 
-        /// <summary>TNID des Veranstalters (aus VeranstalterAdresse, 0 ohne Veranstalter).</summary>
         public int VeranstalterAdresseID => VeranstalterAdresse?.TNID ?? 0;
 
         public string Kursnummer { get; set; }
 
-        /// <summary>Bruttobetrag dieses Eintrags.</summary>
+        /// <summary>Gross amount of this entry.</summary>
         public decimal CashBetrag { get; set; }
 
         public DateTime Ausfuehrungstermin { get; set; }
         public DateTime dateCreateCashTermine { get; set; }
 
-        /// <summary>Datum, an dem der Beleg (Rechnung, Gutschrift) erstellt wurde.</summary>
+        /// <summary>Date the document (invoice, credit note) was created.</summary>
         public DateTime dokErstelltAm { get; set; }
 
         public int docID { get; set; }
         public int GroupForSummaryInt { get; set; }
         public int GroupForGutschrift { get; set; }
 
-        /// <summary>AutoIDCashTermin der Rechnung, auf die sich eine Gutschrift bezieht.</summary>
+        /// <summary>AutoIDCashTermin of the invoice a credit note refers to.</summary>
         public int UrsprungsrechungsID { get; set; }
 
         public bool IsGutschrift { get; set; }
@@ -46,7 +45,7 @@ namespace K3Daten
         public int Mahnstufe { get; set; }
         public bool processedSpecialESR { get; set; }
 
-        /// <summary>Die Zahlung ist verarbeitet (bezahlt).</summary>
+        /// <summary>The payment is processed (paid).</summary>
         public bool isProcessedCashTermine { get; set; }
         public DateTime bezahltAm { get; set; }
         public bool paymentManuallyDocumented { get; set; }
@@ -61,35 +60,35 @@ namespace K3Daten
         public string BuchungsvermerkLong { get; set; }
 
         /// <summary>
-        /// Umsatzsteueraufteilung des Eintrags als Text: "UST:Netto[:USTBetrag]" je Steuersatz,
-        /// durch ';' getrennt, z.B. "19:100.00;7:46.73" (Helpers.getdtUmsatzsteuerFromString).
+        /// VAT split of the entry as text: "UST:Netto[:USTBetrag]" per VAT rate, separated by
+        /// ';', e.g. "19:100.00;7:46.73" (Helpers.getdtUmsatzsteuerFromString).
         /// </summary>
         public string UmsatzsteuerDetailBetraege { get; set; }
 
-        /// <summary>Extrakosten als XML (Helpers.getExtrakostenFromSTring).</summary>
+        /// <summary>Extra costs as XML (Helpers.getExtrakostenFromSTring).</summary>
         public string ExtraKostenTabelle { get; set; }
 
         /// <summary>
-        /// Einzelzahlungen als Text (getPaymentAmountStatusList/setPaymentAmountStatusList),
-        /// Format siehe CPaymentAmountStatusList.
+        /// Single payments as text (getPaymentAmountStatusList/setPaymentAmountStatusList),
+        /// format as in CPaymentAmountStatusList.
         /// </summary>
         public string paymentAmountStatus { get; set; }
 
         /// <summary>
-        /// Summen der gedruckten Rechnung als Text: "Zeilenart:Brutto" durch ';' getrennt, z.B.
+        /// Totals of the printed invoice as text: "LineType:BruttoValue" separated by ';', e.g.
         /// "Total:119.00" (getValuesfromInvoicePrintig).
         /// </summary>
         public string InvoiceTotalValues { get; set; }
 
         public Guid repGuid { get; set; }
 
-        /// <summary>Liest die im Text gespeicherten Einzelzahlungen; nie null.</summary>
+        /// <summary>Reads the single payments stored in the text; never null.</summary>
         public CPaymentAmountStatusList getPaymentAmountStatusList(string paymentAmountStatus)
         {
             return CPaymentAmountStatusList.FromText(paymentAmountStatus);
         }
 
-        /// <summary>Schreibt die Einzelzahlungen in die Eigenschaft paymentAmountStatus.</summary>
+        /// <summary>Writes the single payments into the property paymentAmountStatus.</summary>
         public void setPaymentAmountStatusList(CPaymentAmountStatusList liste)
         {
             string text = liste == null ? string.Empty : liste.ToText();
@@ -97,9 +96,9 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Bruttosumme der Rechnung, zu der dieser Eintrag gehört: die CashBetraege aller nicht
-        /// entwerteten Einträge ohne Mahnstufe derselben GroupForSummaryInt (und dieses Eintrags
-        /// selbst); ohne Gruppe (GroupForSummaryInt 0) nur dieser Eintrag.
+        /// Gross total of this entry's invoice: the CashBetrag of every entry of the same
+        /// GroupForSummaryInt that is not voided and has no dunning level (and of this entry
+        /// itself); without a group (GroupForSummaryInt 0) only this entry.
         /// </summary>
         public decimal GetTotalAmountOfSpecificInvoice()
         {
@@ -107,10 +106,9 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Noch offener Betrag der Rechnung: die Rechnungssumme weniger dem, was auf ihre Einträge
-        /// gezahlt ist (je Eintrag die Summe seiner Einzelzahlungen, ohne Einzelzahlungen sein
-        /// CashBetrag, wenn er als bezahlt verarbeitet ist). Überzahlt ergibt das einen negativen
-        /// Betrag.
+        /// Amount still open on the invoice: the invoice total minus what is paid on its entries
+        /// (per entry the sum of its single payments; without single payments its CashBetrag if
+        /// it is processed as paid). An overpaid invoice gives a negative amount.
         /// </summary>
         public decimal GetOpenAmountOfSpecificInvoice()
         {
@@ -119,9 +117,9 @@ namespace K3Daten
         }
 
         /// <summary>
-        /// Summen der gedruckten Rechnung (InvoiceTotalValues). Trägt dieser Eintrag keine, gelten
-        /// die eines anderen Eintrags derselben Rechnung (GroupForSummaryInt); ohne gespeicherte
-        /// Summen ist die Liste leer.
+        /// Totals of the printed invoice (InvoiceTotalValues). If this entry holds none, those of
+        /// another entry of the same invoice (GroupForSummaryInt) apply; without stored totals
+        /// the list is empty.
         /// </summary>
         public InvoiceTotalValuesOnDocumentCollection getValuesfromInvoicePrintig()
         {

@@ -3,7 +3,7 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Debitorennummer (Personenkonto in der Buchhaltung) eines Teilnehmers.
+    /// Debtor number (personal account in the books) of a participant.
     /// </summary>
     public class tblDebitorenKreditorenManagement : XPBaseObject
     {
@@ -12,7 +12,7 @@ namespace K3Daten
             Debitor
         }
 
-        /// <summary>Neuer Eintrag in XpoDefault.Session.</summary>
+        /// <summary>New entry in XpoDefault.Session.</summary>
         public tblDebitorenKreditorenManagement() : base() { }
 
         public tblDebitorenKreditorenManagement(Session session) : base(session) { }

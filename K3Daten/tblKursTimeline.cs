@@ -4,7 +4,7 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Ein Kurs (Kopfeintrag der Kurszeitleiste), mit seinem Veranstalter und seinen Konten.
+    /// A course (head entry of the course timeline), with its organiser and its accounts.
     /// </summary>
     public class tblKursTimelineMainEntry : XPBaseObject
     {
@@ -17,15 +17,15 @@ namespace K3Daten
         public tblTeilnehmer VeranstalterAdresse { get; set; }
         public tblKursPool KursIDReftblKursPool { get; set; }
 
-        /// <summary>Erlöskonto des Kurses; 0 = nicht gepflegt.</summary>
+        /// <summary>Revenue account of the course; 0 = unset.</summary>
         public int revenueAccount { get; set; }
 
-        /// <summary>Kostenstelle des Kurses; 0 = nicht gepflegt.</summary>
+        /// <summary>Cost centre of the course; 0 = unset.</summary>
         public int CostCentre { get; set; }
     }
 
     /// <summary>
-    /// Ein Termin (Zeitraum) eines Kurses.
+    /// One date (time span) of a course.
     /// </summary>
     public class tblKursTimeline : XPBaseObject
     {
@@ -40,7 +40,7 @@ namespace K3Daten
     }
 
     /// <summary>
-    /// Kursvorlage im Kurspool, mit Erlöskonto und Umsatzsteuersatz.
+    /// Course pool template, with revenue account and VAT rate.
     /// </summary>
     public class tblKursPool : XPBaseObject
     {
@@ -51,7 +51,7 @@ namespace K3Daten
 
         public string ErloeskontoGrundumsatz { get; set; }
 
-        /// <summary>Umsatzsteuersatz in Prozent (19) oder als Anteil (0.19); siehe Helpers.vatTranslator.</summary>
+        /// <summary>VAT rate in percent (19) or as a fraction (0.19); see Helpers.vatTranslator.</summary>
         public decimal UmsatzsteuerWert { get; set; }
     }
 }

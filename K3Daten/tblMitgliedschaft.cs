@@ -3,15 +3,15 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Tarif (Kurs-, Mitgliedschafts- oder Produkttarif), auf den ein Teilnehmertarif verweist.
+    /// Tariff (course, membership or product tariff) that a participant tariff refers to.
     /// </summary>
     public class tblMitgliedschaft : XPBaseObject
     {
         public enum tarifArt
         {
-            /// <summary>Kurs- oder Mitgliedschaftstarif (Vorgabe).</summary>
+            /// <summary>Course or membership tariff (default).</summary>
             Standard,
-            /// <summary>Verkauf von Produkten; die Positionen stehen in tblOrders.</summary>
+            /// <summary>Sale of products; the items are in tblOrders.</summary>
             Produktverkauf
         }
 
@@ -23,13 +23,13 @@ namespace K3Daten
         public string Description { get; set; }
         public string InternalShortCode { get; set; }
 
-        /// <summary>Erlöskonto und Kostenstelle kommen vom Kurs statt vom Tarif.</summary>
+        /// <summary>Revenue account and cost centre come from the course.</summary>
         public bool AsDefinedByCourse { get; set; }
 
         public string ErloeskontoGrundumsatz { get; set; }
         public string KostenstelleGrundumsatz { get; set; }
 
-        /// <summary>Umsatzsteuersatz in Prozent: 0, 7 oder 19.</summary>
+        /// <summary>VAT rate in percent: 0, 7 or 19.</summary>
         public int UmsatzsteuerWert { get; set; }
     }
 }

@@ -3,7 +3,7 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Position eines Produktverkaufs, die zu einem Teilnehmertarif gehört.
+    /// Item of a product sale that belongs to a participant tariff.
     /// </summary>
     public class tblOrders : XPBaseObject
     {
@@ -19,12 +19,12 @@ namespace K3Daten
 
         public decimal TotalPriceBrutto { get; set; }
 
-        /// <summary>Umsatzsteuersatz als Anteil: 0.19 für 19 % (VAT * 100 ergibt den Satz).</summary>
+        /// <summary>VAT rate as a fraction: 0.19 for 19 % (VAT * 100 gives the rate).</summary>
         public double VAT { get; set; }
     }
 
     /// <summary>
-    /// Buchhalterische Angaben zu einem Produkt.
+    /// Accounting details of a product.
     /// </summary>
     public class ProductInfo : XPBaseObject
     {

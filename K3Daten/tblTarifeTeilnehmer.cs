@@ -4,7 +4,7 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Tarif eines Teilnehmers: welcher Tarif, für welchen Kurs, in welchem Zeitraum.
+    /// Tariff of a participant: which tariff, for which course, in which period.
     /// </summary>
     public class tblTarifeTeilnehmer : XPBaseObject
     {
@@ -16,7 +16,7 @@ namespace K3Daten
         public tblTeilnehmer RefToTeilnehmer { get; set; }
         public tblMitgliedschaft RefIDToTarif { get; set; }
 
-        /// <summary>Kurs des Tarifs; leer bei Tarifen ohne Kurs.</summary>
+        /// <summary>The tariff's course; empty if it has none.</summary>
         public tblKursTimelineMainEntry GuidIDFromCourse { get; set; }
 
         public tblMitgliedschaft.tarifArt tarifKind { get; set; }
@@ -25,8 +25,8 @@ namespace K3Daten
         public DateTime ToDate { get; set; }
 
         /// <summary>
-        /// Tarif, mit dem dieser Tarif verrechnet wird; alle Tarife mit derselben VerrechnungsID
-        /// gehören zusammen (dbLookUp.getTarifByVerrechnungsID).
+        /// Tariff this tariff is settled against; all tariffs with the same VerrechnungsID belong
+        /// together (dbLookUp.getTarifByVerrechnungsID).
         /// </summary>
         public tblTarifeTeilnehmer VerrechnungsID { get; set; }
 

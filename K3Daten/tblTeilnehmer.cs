@@ -3,8 +3,8 @@ using DevExpress.Xpo;
 namespace K3Daten
 {
     /// <summary>
-    /// Person, Organisation oder Veranstalter (isVeranstalter). Adressen, Banken und
-    /// Debitoren-/Kreditorennummern hängen über Assoziationen daran.
+    /// Person, organisation or organiser (isVeranstalter). Addresses, banks and
+    /// debtor/creditor numbers are attached through associations.
     /// </summary>
     public class tblTeilnehmer : XPBaseObject
     {
@@ -20,18 +20,18 @@ namespace K3Daten
         public string FirmenzusatzText { get; set; }
 
         /// <summary>
-        /// Name, unter dem der Teilnehmer angezeigt wird; für Veranstalter auch der Zusatz der
-        /// Einstellungsdateien (datev\datev{DisplayName}.pop).
+        /// Name the participant is shown under; for organisers also the suffix of the settings
+        /// files (datev\datev{DisplayName}.pop).
         /// </summary>
         public string DisplayName { get; set; }
 
-        /// <summary>Kundennummer des Teilnehmers (Stammdaten: Kundennummer, Belegfeld 2).</summary>
+        /// <summary>Customer number (master data: Kundennummer, Belegfeld 2).</summary>
         public string ZusatzID { get; set; }
 
         public bool isVeranstalter { get; set; }
         public bool internerMitarbeiter { get; set; }
 
-        /// <summary>Anonymisierte Teilnehmer werden nicht in die Stammdaten übernommen.</summary>
+        /// <summary>Anonymised participants are left out of the master data.</summary>
         public bool IsMystified { get; set; }
 
         [Association("Teilnehmer-Adressen")]
@@ -59,7 +59,7 @@ namespace K3Daten
         public string PLZ { get; set; }
         public string Ort { get; set; }
 
-        /// <summary>Länderkennzeichen wie auf dem Kfz-Schild: "D", "F", ...</summary>
+        /// <summary>Country code as on a car number plate: "D", "F", ...</summary>
         public string Landeskennzeichen { get; set; }
     }
 

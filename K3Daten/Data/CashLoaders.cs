@@ -6,7 +6,7 @@ using DevExpress.Xpo;
 namespace K3Daten.Data
 {
     /// <summary>
-    /// Lädt die Kasseneinträge für Listen und Suchen.
+    /// Loads the cash entries for lists and searches.
     /// </summary>
     public class CashLoaders
     {
@@ -20,8 +20,8 @@ namespace K3Daten.Data
         }
 
         /// <summary>
-        /// Jeder Kasseneintrag, frisch aus dem Datenbestand (in XpoDefault.Session, dort schreibt
-        /// Save() sofort), nach AutoIDCashTermin geordnet.
+        /// Every cash entry, fresh from the data store (in XpoDefault.Session, where Save() writes
+        /// at once), ordered by AutoIDCashTermin.
         /// </summary>
         public List<CashWrapper> cashWrapperList
         {
@@ -36,7 +36,7 @@ namespace K3Daten.Data
     }
 
     /// <summary>
-    /// Ein Kasseneintrag mit den Werten, nach denen gesucht wird.
+    /// A cash entry with the values that searches look at.
     /// </summary>
     public class CashWrapper
     {

@@ -1,7 +1,7 @@
 namespace K3Daten.Data
 {
     /// <summary>
-    /// Werte, die ein Fenster an das nächste weitergibt.
+    /// Values that one window hands on to the next.
     /// </summary>
     public class centralTempDataStore
     {
@@ -14,7 +14,7 @@ namespace K3Daten.Data
             return instance;
         }
 
-        /// <summary>Der gewählte Veranstalter (null: keiner gewählt).</summary>
+        /// <summary>The chosen organiser (null: none chosen).</summary>
         public tblTeilnehmer VeranstalterAuswahlFuerNachfolgeFenster { get; set; }
     }
 }

@@ -3,8 +3,8 @@ using System;
 namespace Datenbank.Login
 {
     /// <summary>
-    /// Anmeldung. Die Anmeldung selbst ist hier nicht nachgebaut: angemeldet ist der Benutzer,
-    /// der das Programm gestartet hat.
+    /// Login. The login itself is not rebuilt here: the logged-in user is the one who started
+    /// the program.
     /// </summary>
     public class frm_login
     {
@@ -17,7 +17,7 @@ namespace Datenbank.Login
             return instance;
         }
 
-        /// <summary>Name des angemeldeten Benutzers (Environment.UserName).</summary>
+        /// <summary>Name of the logged-in user (Environment.UserName).</summary>
         public string User { get; set; } = Environment.UserName;
     }
 }
