@@ -487,10 +487,10 @@ namespace DatevSchnittstelle
             else
             {
                 aktuellerMonat = false;
-                UsePredefienedStapel = true;
                 // Convert.ToInt32 throws if the combo box text is not a number, for example when
                 // it is empty.
                 StapelID = Convert.ToInt32(cbStapelNummer.Text);
+                UsePredefienedStapel = true;
 
                 createBuchungsstapel(false);
                 simpleButton2_Click(this, EventArgs.Empty);

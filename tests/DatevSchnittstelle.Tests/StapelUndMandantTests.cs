@@ -47,6 +47,23 @@ namespace DatevSchnittstelle.Tests
         }
 
         [Fact]
+        public void StapelNochmalsAbholen_OhneNummer_LaesstDieNaechsteProbeBeimMonat()
+        {
+            Umgebung.Daten(LaufendeDatenTests.LaufenderMonat);
+            Umgebung.Einstellungen(Umgebung.Datev(), Umgebung.Kontenrahmen());
+            using (var dialoge = new Dialoge())
+            using (var fenster = Umgebung.Fenster())
+            {
+                Assert.Throws<System.FormatException>(() => Umgebung.Klicken(fenster, "btnGetSelect3edStapelNumber_Click"));
+                ((ComboBox)Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsJahre")).SelectedItem = LaufendeDatenTests.Heute.Year.ToString();
+                ((ComboBox)Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsMonat")).SelectedIndex = LaufendeDatenTests.Heute.Month - 1;
+                LaufendeDatenTests.Ziel(dialoge);
+                Umgebung.Klicken(fenster, "btnBuchungsstapelProbe_Click");
+                Assert.Equal(new[] { "RE2001", "RE2002", "RE2004" }, LaufendeDatenTests.Zeilen(fenster.buchungsstapel).Skip(2).Select(z => z.Split(';')[10].Trim('"')));
+            }
+        }
+
+        [Fact]
         public void Mandantenauswahl_WechseltZuDenEinstellungenDesVeranstalters()
         {
             Umgebung.Daten(LaufendeDatenTests.LaufenderMonat);
