@@ -10,6 +10,12 @@ namespace DatevSchnittstelle.Tests
     /// <summary>Stapel nochmals abholen and the organiser choice (Mandantenauswahl).</summary>
     public class StapelUndMandantTests
     {
+        private static void DiesenMonatWaehlen(frmDatevSchnittstelle fenster)
+        {
+            ((ComboBox)Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsJahre")).SelectedItem = LaufendeDatenTests.Heute.Year.ToString();
+            ((ComboBox)Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsMonat")).SelectedIndex = LaufendeDatenTests.Heute.Month - 1;
+        }
+
         [Fact]
         public void StapelNochmalsAbholen_ZeigtDatumUndGibtDieselbenZeilen()
         {
@@ -35,8 +41,7 @@ namespace DatevSchnittstelle.Tests
                     Umgebung.Klicken(fenster, "btnGetSelect3edStapelNumber_Click");
                     Assert.Equal("Sie müssen erst das Buchungsjahr und den Monat auswählen", dialoge.Meldungen[0]);
 
-                    ((ComboBox)Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsJahre")).SelectedItem = LaufendeDatenTests.Heute.Year.ToString();
-                    ((ComboBox)Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsMonat")).SelectedIndex = LaufendeDatenTests.Heute.Month - 1;
+                    DiesenMonatWaehlen(fenster);
                     string nochmals = LaufendeDatenTests.Ziel(dialoge);
                     Umgebung.Klicken(fenster, "btnGetSelect3edStapelNumber_Click");
                     string[] zeilen = File.ReadAllLines(nochmals, System.Text.Encoding.Default);
@@ -55,8 +60,7 @@ namespace DatevSchnittstelle.Tests
             using (var fenster = Umgebung.Fenster())
             {
                 Assert.Throws<System.FormatException>(() => Umgebung.Klicken(fenster, "btnGetSelect3edStapelNumber_Click"));
-                ((ComboBox)Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsJahre")).SelectedItem = LaufendeDatenTests.Heute.Year.ToString();
-                ((ComboBox)Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsMonat")).SelectedIndex = LaufendeDatenTests.Heute.Month - 1;
+                DiesenMonatWaehlen(fenster);
                 LaufendeDatenTests.Ziel(dialoge);
                 Umgebung.Klicken(fenster, "btnBuchungsstapelProbe_Click");
                 Assert.Equal(new[] { "RE2001", "RE2002", "RE2004" }, LaufendeDatenTests.Zeilen(fenster.buchungsstapel).Skip(2).Select(z => z.Split(';')[10].Trim('"')));
