@@ -133,31 +133,7 @@ namespace DatevSchnittstelle
             // becomes 10.01. The test below uses the unrounded total.
             if (Datensatz.Betrag == Math.Round(zuZahlen,2,MidpointRounding.AwayFromZero))
             {
-                foreach (var cash in cashList)
-                {
-                    cash.isProcessedCashTermine = true;
-                    cash.bezahltAm = Datensatz.valutaDate;
-                    cash.paymentManuallyDocumented = false;
-                    if (!cash.ProcessIDCashTermine.Contains("ROP")) cash.ProcessIDCashTermine = "Datev Datei eingelesen";
-                    cash.KontonummerBankabgleich = Datensatz.BuchungsKonto;
-                    cash.inBuchhaltungUebertragenKasse = true;
-
-
-                    try
-                    {
-                        cash.bezahltAm = Datensatz.valutaDate;
-                    }
-                    catch
-                    {
-                        cash.bezahltAm = DateTime.Today;
-                    }
-                    cash.ProcessIDCashTermine = "Datev Datei eingelesen";
-                    if (globaleWerte.Instance().nutzeReplikation)
-                    {
-                        streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
-                    }
-                    cash.Save();
-                }
+                SetSammelRechnungBezahlt(Datensatz, cashList);
             }
 
             if (Datensatz.Betrag < zuZahlen )
@@ -251,8 +227,53 @@ namespace DatevSchnittstelle
         }
 
 
+        /// <summary>
+        /// Marks every entry of cashList as paid with the booking's value date and account.
+        /// </summary>
+        private void SetSammelRechnungBezahlt(DatevEinlesen Datensatz, List<tblCashTermine> cashList)
+        {
+            foreach (var cash in cashList)
+            {
+                cash.isProcessedCashTermine = true;
+                cash.bezahltAm = Datensatz.valutaDate;
+                cash.paymentManuallyDocumented = false;
+                if (!cash.ProcessIDCashTermine.Contains("ROP")) cash.ProcessIDCashTermine = "Datev Datei eingelesen";
+                cash.KontonummerBankabgleich = Datensatz.BuchungsKonto;
+                cash.inBuchhaltungUebertragenKasse = true;
+
+
+                try
+                {
+                    cash.bezahltAm = Datensatz.valutaDate;
+                }
+                catch
+                {
+                    cash.bezahltAm = DateTime.Today;
+                }
+                cash.ProcessIDCashTermine = "Datev Datei eingelesen";
+                if (globaleWerte.Instance().nutzeReplikation)
+                {
+                    streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
+                }
+                cash.Save();
+            }
+        }
+
+
+        /// <summary>
+        /// Marks a collective invoice and its cancellations as paid when the booking equals the
+        /// invoice total less the cancelled amounts; any other amount changes nothing.
+        /// </summary>
         private void setSammelRechnungMitStornos(DatevEinlesen Datensatz, List<tblCashTermine> cashList)
         {
+            List<int> rechnungsIds = cashList.Select(x => x.AutoIDCashTermin).ToList();
+            var zuZahlen = cashList.FirstOrDefault().GetTotalAmountOfSpecificInvoice()
+                - cashList.Where(x => rechnungsIds.Contains(x.UrsprungsrechungsID)).Sum(x => x.CashBetrag);
+
+            if (Datensatz.Betrag == Math.Round(zuZahlen, 2, MidpointRounding.AwayFromZero))
+            {
+                SetSammelRechnungBezahlt(Datensatz, cashList);
+            }
         }
 
 

@@ -130,5 +130,26 @@ namespace DatevSchnittstelle.Tests
             Assert.Equal(new[] { zahlungErster, zahlungZweiter }, new[] { 1, 2 }.Select(id => Termin(id).paymentAmountStatus?.Split('|')[1]));
             Assert.Equal((decimal)offen, Termin(2).GetOpenAmountOfSpecificInvoice());
         }
+
+        /// <summary>
+        /// A collective invoice (119 + 59,50) whose second entry is cancelled: the net amount marks
+        /// both entries and the cancellation paid, the gross amount changes none.
+        /// </summary>
+        [Theory]
+        [InlineData("119,00", true)]
+        [InlineData("178,50", false)]
+        public void BankstapelEinlesen_SammelrechnungMitStorno(string betrag, bool bezahlt)
+        {
+            Einlesen(Eintrag(1, 5, 2, 1010) + Eintrag(2, 5, 2, 1010, "", 59.5m) + Eintrag(3, 5, 2, 2002,
+                "<IsGutschrift>true</IsGutschrift><GroupForGutschrift>2002</GroupForGutschrift><UrsprungsrechungsID>2</UrsprungsrechungsID>", 59.5m),
+                Bankstapel(betrag + "|1012;RE1010"));
+
+            foreach (int id in new[] { 1, 2, 3 })
+            {
+                Assert.Equal(bezahlt, Termin(id).isProcessedCashTermine && Termin(id).inBuchhaltungUebertragenKasse);
+                Assert.Equal(bezahlt ? "1210" : null, Termin(id).KontonummerBankabgleich);
+                Assert.Equal(bezahlt ? new DateTime(DateTime.Today.Year, 12, 10) : default(DateTime), Termin(id).bezahltAm);
+            }
+        }
     }
 }
