@@ -154,7 +154,7 @@ namespace DatevSchnittstelle
                         uow.CommitChanges();
                         ms.Close();
                     }
-                    catch
+                    catch (FileNotFoundException)
                     {
                         MessageBox.Show(TLS_ErstDateispeichern);
                     }
@@ -245,6 +245,7 @@ namespace DatevSchnittstelle
             this.btnCancel.StyleController = this.layoutControl1;
             this.btnCancel.TabIndex = 3;
             this.btnCancel.Text = "Abbrechen";
+            this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             // 
             // layoutControlGroup1
             // 

@@ -85,6 +85,7 @@ namespace DatevSchnittstelle
             this.btnCancel.StyleController = this.layoutControl1;
             this.btnCancel.TabIndex = 3;
             this.btnCancel.Text = "Abbrechen";
+            this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             // 
             // layoutControlGroup1
             // 

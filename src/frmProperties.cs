@@ -121,7 +121,7 @@ namespace DatevSchnittstelle
                     UoW.CommitChanges();
                     memStream.Close();
                 }
-                catch
+                catch (FileNotFoundException)
                 {
                     MessageBox.Show(TLS_ErstDateispeichern);
                 }

@@ -112,8 +112,9 @@ namespace DatevSchnittstelle
 
                         steamuploadfile.Close();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        MessageBox.Show(ex.Message);
                     }
                 }
 
@@ -160,7 +161,7 @@ namespace DatevSchnittstelle
 
                         steamuploadfile.Close();
                     }
-                    catch
+                    catch (FileNotFoundException)
                     {
 
                         MessageBox.Show(TLS_ErstDateispeichern);
@@ -251,6 +252,7 @@ namespace DatevSchnittstelle
             this.btnCancel.StyleController = this.layoutControl1;
             this.btnCancel.TabIndex = 3;
             this.btnCancel.Text = "Abbrechen";
+            this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             // 
             // layoutControlGroup1
             // 

@@ -65,6 +65,24 @@ namespace DatevSchnittstelle.Tests
             }
         }
 
+        /// <summary>Einstellungen Kontenrahmen: a copy that the data file cannot take is reported, not passed over.</summary>
+        [Fact]
+        public void Kontenrahmen_KopieNichtGespeichert_GibtMeldung()
+        {
+            string daten = Umgebung.Daten(Testdaten.ZweiVeranstalter);
+            Umgebung.Einstellungen(Umgebung.Datev(), Umgebung.Kontenrahmen());
+            File.Delete(daten);
+            Directory.CreateDirectory(daten);
+            using (var dialoge = new Dialoge())
+            using (var dialog = new frmPropertiesKontenrahmen())
+            {
+                dialog.loadForm(string.Empty);
+                Umgebung.Klicken(dialog, "btnSave_Click");
+                Assert.Single(dialoge.Meldungen);
+            }
+            Directory.Delete(daten);
+        }
+
         private static object Wert(object einstellung, string eigenschaft)
         {
             return einstellung.GetType().GetProperty(eigenschaft).GetValue(einstellung);
