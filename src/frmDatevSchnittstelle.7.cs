@@ -81,6 +81,10 @@ namespace DatevSchnittstelle
                     paymentList.Data.Add(status);
                     cash.setPaymentAmountStatusList(paymentList);
 
+                    if (globaleWerte.Instance().nutzeReplikation)
+                    {
+                        streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
+                    }
                     cash.Save();
                 }
                 else
@@ -106,6 +110,10 @@ namespace DatevSchnittstelle
                         paymentList.Data.Add(status);
                         cash.setPaymentAmountStatusList(paymentList);
 
+                        if (globaleWerte.Instance().nutzeReplikation)
+                        {
+                            streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
+                        }
                         cash.Save();
                     }
                 }
@@ -193,6 +201,10 @@ namespace DatevSchnittstelle
                             paymentList.Data.Add(status);
                             cash.setPaymentAmountStatusList(paymentList);
 
+                            if (globaleWerte.Instance().nutzeReplikation)
+                            {
+                                streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
+                            }
                             cash.Save();
                         }
                         else
@@ -217,6 +229,10 @@ namespace DatevSchnittstelle
                                 paymentList.Data.Add(status);
                                 cash.setPaymentAmountStatusList(paymentList);
 
+                                if (globaleWerte.Instance().nutzeReplikation)
+                                {
+                                    streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
+                                }
                                 cash.Save();
                             }
                         }

@@ -132,6 +132,30 @@ namespace DatevSchnittstelle.Tests
         }
 
         /// <summary>
+        /// With replication on, each partial payment registers its entry once: a first one and a
+        /// closing one ("Restbetrag") on single invoices, and one on a collective invoice.
+        /// </summary>
+        [Fact]
+        public void BankstapelEinlesen_TeilzahlungMitReplikation_WirdRepliziert()
+        {
+            globaleWerte.Instance().nutzeReplikation = true;
+            try
+            {
+                Einlesen(Eintrag(1, 3, 1, 1001) + Eintrag(2, 3, 1, 1002, "<paymentAmountStatus>2024-02-05|69.00|1210|true|anna|</paymentAmountStatus>")
+                    + Eintrag(3, 5, 2, 1004) + Eintrag(4, 5, 2, 1004, "", 59.5m),
+                    Bankstapel("50,00|101;RE1001", "50,00|101;RE1002", "30,00|101;RE1004"));
+            }
+            finally
+            {
+                globaleWerte.Instance().nutzeReplikation = false;
+            }
+
+            var eintraege = new XPQuery<replikationsStatus>(XpoDefault.Session).ToList();
+            Assert.Equal(new[] { 1, 1, 1, 0 }, new[] { 1, 2, 3, 4 }.Select(id => eintraege.Count(x => x.repGuid == Termin(id).repGuid)));
+            Assert.True(Termin(2).isProcessedCashTermine);
+        }
+
+        /// <summary>
         /// A collective invoice (119 + 59,50) whose second entry is cancelled: the net amount marks
         /// both entries and the cancellation paid, the gross amount changes none.
         /// </summary>
