@@ -381,10 +381,12 @@ namespace DatevSchnittstelle
                             dateTransferred = Datum.Insert(2, ".");
                         }
                         var Konto = items[6];
-                        // The year is always the current year, so a booking from December read in
-                        // January gets the new year. The string is parsed with the current
-                        // culture, which has to accept day.month.year.
+                        // The year is the current one, or the year before when that would put the
+                        // booking after today, so a booking from December read in January keeps
+                        // its year. The string is parsed with the current culture, which has to
+                        // accept day.month.year.
                         DateTime valutaDate = DateTime.Parse(dateTransferred + "." + DateTime.Today.Year.ToString());
+                        if (valutaDate > DateTime.Today) valutaDate = valutaDate.AddYears(-1);
 
                         DatevEinlesen datev = new DatevEinlesen
                         {

@@ -77,6 +77,13 @@ namespace DatevSchnittstelle.Tests
             return csv;
         }
 
+        /// <summary>The day a booking without year stands for: this year's, or last year's while this year's is still ahead.</summary>
+        static DateTime Valuta(int tag, int monat)
+        {
+            var datum = new DateTime(DateTime.Today.Year, monat, tag);
+            return datum > DateTime.Today ? datum.AddYears(-1) : datum;
+        }
+
         static void Einlesen(string daten, string csv)
         {
             Umgebung.Daten(Testdaten.Stamm + daten);
@@ -95,17 +102,16 @@ namespace DatevSchnittstelle.Tests
             Einlesen(Eintrag(1, 3, 1, 1001) + Eintrag(2, 5, 2, 1002) + Eintrag(3, 5, 2, 1002, "", 59.5m) + Eintrag(4, 3, 1, 1003) + Eintrag(5, 3, 1, 1005),
                 Bankstapel("119,00|503;\"RE1001\"", "178,50|1503;RE1002", "50,00|2003;RE1003", "20,00|2203;RE9999"));
 
-            int jahr = DateTime.Today.Year;
             foreach (int id in new[] { 1, 2, 3 })
             {
                 Assert.True(Termin(id).isProcessedCashTermine && Termin(id).inBuchhaltungUebertragenKasse, "Eintrag " + id);
                 Assert.Equal("1210", Termin(id).KontonummerBankabgleich);
             }
-            Assert.Equal(new DateTime(jahr, 3, 5), Termin(1).bezahltAm);
-            Assert.Equal(new DateTime(jahr, 3, 15), Termin(3).bezahltAm);
+            Assert.Equal(Valuta(5, 3), Termin(1).bezahltAm);
+            Assert.Equal(Valuta(15, 3), Termin(3).bezahltAm);
 
             Assert.False(Termin(4).isProcessedCashTermine);
-            Assert.Equal(jahr + "-03-20|50.00|1210|true|" + Datenbank.Login.frm_login.Instance().User + "|", Termin(4).paymentAmountStatus);
+            Assert.Equal(Valuta(20, 3).ToString("yyyy-MM-dd") + "|50.00|1210|true|" + Datenbank.Login.frm_login.Instance().User + "|", Termin(4).paymentAmountStatus);
             Assert.Equal(69m, Termin(4).GetOpenAmountOfSpecificInvoice());
 
             Assert.False(Termin(5).isProcessedCashTermine);
@@ -129,6 +135,18 @@ namespace DatevSchnittstelle.Tests
             Assert.False(Termin(2).isProcessedCashTermine);
             Assert.Equal(new[] { zahlungErster, zahlungZweiter }, new[] { 1, 2 }.Select(id => Termin(id).paymentAmountStatus?.Split('|')[1]));
             Assert.Equal((decimal)offen, Termin(2).GetOpenAmountOfSpecificInvoice());
+        }
+
+        /// <summary>A booking dated after today is from last year (December read in January), also in a partial payment.</summary>
+        [Fact]
+        public void BankstapelEinlesen_BuchungNachHeute_GehoertInsVorjahr()
+        {
+            DateTime morgen = DateTime.Today.AddDays(1);
+            string tagMonat = morgen.Day + morgen.ToString("MM");
+            Einlesen(Eintrag(1, 3, 1, 1001) + Eintrag(2, 3, 1, 1002), Bankstapel("119,00|" + tagMonat + ";RE1001", "50,00|" + tagMonat + ";RE1002"));
+
+            Assert.Equal(morgen.AddYears(-1), Termin(1).bezahltAm);
+            Assert.StartsWith(morgen.AddYears(-1).ToString("yyyy-MM-dd") + "|50.00|", Termin(2).paymentAmountStatus);
         }
 
         /// <summary>
@@ -172,7 +190,7 @@ namespace DatevSchnittstelle.Tests
             {
                 Assert.Equal(bezahlt, Termin(id).isProcessedCashTermine && Termin(id).inBuchhaltungUebertragenKasse);
                 Assert.Equal(bezahlt ? "1210" : null, Termin(id).KontonummerBankabgleich);
-                Assert.Equal(bezahlt ? new DateTime(DateTime.Today.Year, 12, 10) : default(DateTime), Termin(id).bezahltAm);
+                Assert.Equal(bezahlt ? Valuta(10, 12) : default(DateTime), Termin(id).bezahltAm);
             }
         }
     }
