@@ -35,7 +35,6 @@ namespace DatevSchnittstelle
                 cash.isProcessedCashTermine = true;
                 cash.bezahltAm = Datensatz.valutaDate;
                 cash.paymentManuallyDocumented = false;
-                cash.ProcessIDCashTermine = "Datev Datei eingelesen";
                 cash.KontonummerBankabgleich = Datensatz.BuchungsKonto;
                 cash.inBuchhaltungUebertragenKasse = true;
                 try
@@ -266,7 +265,6 @@ namespace DatevSchnittstelle
                 {
                     cash.bezahltAm = DateTime.Today;
                 }
-                cash.ProcessIDCashTermine = "Datev Datei eingelesen";
                 if (globaleWerte.Instance().nutzeReplikation)
                 {
                     streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
@@ -326,6 +324,7 @@ namespace DatevSchnittstelle
                         eingeleseneZeilen.Add(strZeile);
 
                     }
+                    streamReader.Close();
                 }
                 else
                 {
