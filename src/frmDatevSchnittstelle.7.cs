@@ -35,7 +35,6 @@ namespace DatevSchnittstelle
                 cash.isProcessedCashTermine = true;
                 cash.bezahltAm = Datensatz.valutaDate;
                 cash.paymentManuallyDocumented = false;
-                cash.ProcessIDCashTermine = "Datev Datei eingelesen";
                 cash.KontonummerBankabgleich = Datensatz.BuchungsKonto;
                 cash.inBuchhaltungUebertragenKasse = true;
                 try
@@ -81,6 +80,10 @@ namespace DatevSchnittstelle
                     paymentList.Data.Add(status);
                     cash.setPaymentAmountStatusList(paymentList);
 
+                    if (globaleWerte.Instance().nutzeReplikation)
+                    {
+                        streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
+                    }
                     cash.Save();
                 }
                 else
@@ -106,6 +109,10 @@ namespace DatevSchnittstelle
                         paymentList.Data.Add(status);
                         cash.setPaymentAmountStatusList(paymentList);
 
+                        if (globaleWerte.Instance().nutzeReplikation)
+                        {
+                            streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
+                        }
                         cash.Save();
                     }
                 }
@@ -193,6 +200,10 @@ namespace DatevSchnittstelle
                             paymentList.Data.Add(status);
                             cash.setPaymentAmountStatusList(paymentList);
 
+                            if (globaleWerte.Instance().nutzeReplikation)
+                            {
+                                streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
+                            }
                             cash.Save();
                         }
                         else
@@ -217,6 +228,10 @@ namespace DatevSchnittstelle
                                 paymentList.Data.Add(status);
                                 cash.setPaymentAmountStatusList(paymentList);
 
+                                if (globaleWerte.Instance().nutzeReplikation)
+                                {
+                                    streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
+                                }
                                 cash.Save();
                             }
                         }
@@ -250,7 +265,6 @@ namespace DatevSchnittstelle
                 {
                     cash.bezahltAm = DateTime.Today;
                 }
-                cash.ProcessIDCashTermine = "Datev Datei eingelesen";
                 if (globaleWerte.Instance().nutzeReplikation)
                 {
                     streamHelper.setReplikationsEintraege(replikationsStatus.propClass.tblCashTermine_Data, replikationsStatus.repStatus.geaendert, cash.repGuid);
@@ -310,6 +324,7 @@ namespace DatevSchnittstelle
                         eingeleseneZeilen.Add(strZeile);
 
                     }
+                    streamReader.Close();
                 }
                 else
                 {
@@ -365,10 +380,12 @@ namespace DatevSchnittstelle
                             dateTransferred = Datum.Insert(2, ".");
                         }
                         var Konto = items[6];
-                        // The year is always the current year, so a booking from December read in
-                        // January gets the new year. The string is parsed with the current
-                        // culture, which has to accept day.month.year.
+                        // The year is the current one, or the year before when that would put the
+                        // booking after today, so a booking from December read in January keeps
+                        // its year. The string is parsed with the current culture, which has to
+                        // accept day.month.year.
                         DateTime valutaDate = DateTime.Parse(dateTransferred + "." + DateTime.Today.Year.ToString());
+                        if (valutaDate > DateTime.Today) valutaDate = valutaDate.AddYears(-1);
 
                         DatevEinlesen datev = new DatevEinlesen
                         {

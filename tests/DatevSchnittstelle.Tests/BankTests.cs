@@ -77,6 +77,13 @@ namespace DatevSchnittstelle.Tests
             return csv;
         }
 
+        /// <summary>The day a booking without year stands for: this year's, or last year's while this year's is still ahead.</summary>
+        static DateTime Valuta(int tag, int monat)
+        {
+            var datum = new DateTime(DateTime.Today.Year, monat, tag);
+            return datum > DateTime.Today ? datum.AddYears(-1) : datum;
+        }
+
         static void Einlesen(string daten, string csv)
         {
             Umgebung.Daten(Testdaten.Stamm + daten);
@@ -95,17 +102,16 @@ namespace DatevSchnittstelle.Tests
             Einlesen(Eintrag(1, 3, 1, 1001) + Eintrag(2, 5, 2, 1002) + Eintrag(3, 5, 2, 1002, "", 59.5m) + Eintrag(4, 3, 1, 1003) + Eintrag(5, 3, 1, 1005),
                 Bankstapel("119,00|503;\"RE1001\"", "178,50|1503;RE1002", "50,00|2003;RE1003", "20,00|2203;RE9999"));
 
-            int jahr = DateTime.Today.Year;
             foreach (int id in new[] { 1, 2, 3 })
             {
                 Assert.True(Termin(id).isProcessedCashTermine && Termin(id).inBuchhaltungUebertragenKasse, "Eintrag " + id);
                 Assert.Equal("1210", Termin(id).KontonummerBankabgleich);
             }
-            Assert.Equal(new DateTime(jahr, 3, 5), Termin(1).bezahltAm);
-            Assert.Equal(new DateTime(jahr, 3, 15), Termin(3).bezahltAm);
+            Assert.Equal(Valuta(5, 3), Termin(1).bezahltAm);
+            Assert.Equal(Valuta(15, 3), Termin(3).bezahltAm);
 
             Assert.False(Termin(4).isProcessedCashTermine);
-            Assert.Equal(jahr + "-03-20|50.00|1210|true|" + Datenbank.Login.frm_login.Instance().User + "|", Termin(4).paymentAmountStatus);
+            Assert.Equal(Valuta(20, 3).ToString("yyyy-MM-dd") + "|50.00|1210|true|" + Datenbank.Login.frm_login.Instance().User + "|", Termin(4).paymentAmountStatus);
             Assert.Equal(69m, Termin(4).GetOpenAmountOfSpecificInvoice());
 
             Assert.False(Termin(5).isProcessedCashTermine);
@@ -131,6 +137,42 @@ namespace DatevSchnittstelle.Tests
             Assert.Equal((decimal)offen, Termin(2).GetOpenAmountOfSpecificInvoice());
         }
 
+        /// <summary>A booking dated after today is from last year (December read in January), also in a partial payment.</summary>
+        [Fact]
+        public void BankstapelEinlesen_BuchungNachHeute_GehoertInsVorjahr()
+        {
+            DateTime morgen = DateTime.Today.AddDays(1);
+            string tagMonat = morgen.Day + morgen.ToString("MM");
+            Einlesen(Eintrag(1, 3, 1, 1001) + Eintrag(2, 3, 1, 1002), Bankstapel("119,00|" + tagMonat + ";RE1001", "50,00|" + tagMonat + ";RE1002"));
+
+            Assert.Equal(morgen.AddYears(-1), Termin(1).bezahltAm);
+            Assert.StartsWith(morgen.AddYears(-1).ToString("yyyy-MM-dd") + "|50.00|", Termin(2).paymentAmountStatus);
+        }
+
+        /// <summary>
+        /// With replication on, each partial payment registers its entry once: a first one and a
+        /// closing one ("Restbetrag") on single invoices, and one on a collective invoice.
+        /// </summary>
+        [Fact]
+        public void BankstapelEinlesen_TeilzahlungMitReplikation_WirdRepliziert()
+        {
+            globaleWerte.Instance().nutzeReplikation = true;
+            try
+            {
+                Einlesen(Eintrag(1, 3, 1, 1001) + Eintrag(2, 3, 1, 1002, "<paymentAmountStatus>2024-02-05|69.00|1210|true|anna|</paymentAmountStatus>")
+                    + Eintrag(3, 5, 2, 1004) + Eintrag(4, 5, 2, 1004, "", 59.5m),
+                    Bankstapel("50,00|101;RE1001", "50,00|101;RE1002", "30,00|101;RE1004"));
+            }
+            finally
+            {
+                globaleWerte.Instance().nutzeReplikation = false;
+            }
+
+            var eintraege = new XPQuery<replikationsStatus>(XpoDefault.Session).ToList();
+            Assert.Equal(new[] { 1, 1, 1, 0 }, new[] { 1, 2, 3, 4 }.Select(id => eintraege.Count(x => x.repGuid == Termin(id).repGuid)));
+            Assert.True(Termin(2).isProcessedCashTermine);
+        }
+
         /// <summary>
         /// A collective invoice (119 + 59,50) whose second entry is cancelled: the net amount marks
         /// both entries and the cancellation paid, the gross amount changes none.
@@ -148,7 +190,7 @@ namespace DatevSchnittstelle.Tests
             {
                 Assert.Equal(bezahlt, Termin(id).isProcessedCashTermine && Termin(id).inBuchhaltungUebertragenKasse);
                 Assert.Equal(bezahlt ? "1210" : null, Termin(id).KontonummerBankabgleich);
-                Assert.Equal(bezahlt ? new DateTime(DateTime.Today.Year, 12, 10) : default(DateTime), Termin(id).bezahltAm);
+                Assert.Equal(bezahlt ? Valuta(10, 12) : default(DateTime), Termin(id).bezahltAm);
             }
         }
     }
