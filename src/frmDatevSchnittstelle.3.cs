@@ -641,13 +641,13 @@ namespace DatevSchnittstelle
 
                             // Uses the same dictionary as the invoice groups, so an entry already
                             // booked as part of an invoice group is not booked again as a credit
-                            // note. Members are not filtered by entwertet or Mahnstufe. Add throws
-                            // if a member of this credit-note group is already in the dictionary.
+                            // note. Members are not filtered by entwertet or Mahnstufe. A member
+                            // already in the dictionary is skipped.
                             if (!groupForSummaryIntAlreadyUsed.ContainsKey(cT.AutoIDCashTermin) && cT.GroupForGutschrift > 0)
                             {
                                 foreach (tblCashTermine termin in cashXPCollection)
                                 {
-                                    if (termin.GroupForGutschrift == cT.GroupForGutschrift)
+                                    if (termin.GroupForGutschrift == cT.GroupForGutschrift && !groupForSummaryIntAlreadyUsed.ContainsKey(termin.AutoIDCashTermin))
                                     {
                                         groupForSummaryIntAlreadyUsed.Add(termin.AutoIDCashTermin, termin);
 
@@ -1385,7 +1385,7 @@ namespace DatevSchnittstelle
                             {
                                 foreach (tblCashTermine termin in cashXPCollection)
                                 {
-                                    if (termin.GroupForGutschrift == cT.GroupForGutschrift)
+                                    if (termin.GroupForGutschrift == cT.GroupForGutschrift && !groupForSummaryIntAlreadyUsed.ContainsKey(termin.AutoIDCashTermin))
                                     {
                                         groupForSummaryIntAlreadyUsed.Add(termin.AutoIDCashTermin, termin);
 

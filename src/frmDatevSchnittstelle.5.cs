@@ -806,12 +806,10 @@ namespace DatevSchnittstelle
 							{
 								foreach (tblCashTermine gutschriftsTermin in cashCollection)
 								{
-									if (gutschriftsTermin.GroupForGutschrift == cashTermin.GroupForGutschrift)
+									if (gutschriftsTermin.GroupForGutschrift == cashTermin.GroupForGutschrift && !verarbeiteteTermine.ContainsKey(gutschriftsTermin.AutoIDCashTermin))
 									{
-										// Add throws if a member of this credit note group was
-										// already recorded, for example by the invoice pass. This
-										// pass relies on credit note members not also being
-										// invoice group members processed earlier.
+										// A member already recorded, for example by the invoice
+										// pass, is skipped and not booked twice.
 										verarbeiteteTermine.Add(gutschriftsTermin.AutoIDCashTermin, gutschriftsTermin);
 										summeCash += gutschriftsTermin.CashBetrag;
 										DataTable ustTabelle = Helpers.getdtUmsatzsteuerFromString(gutschriftsTermin.UmsatzsteuerDetailBetraege);
@@ -1750,7 +1748,7 @@ namespace DatevSchnittstelle
 							{
 								foreach (tblCashTermine gutschriftsTermin in stornoCollection)
 								{
-									if (gutschriftsTermin.GroupForGutschrift == stornoTermin.GroupForGutschrift)
+									if (gutschriftsTermin.GroupForGutschrift == stornoTermin.GroupForGutschrift && !verarbeiteteTermine.ContainsKey(gutschriftsTermin.AutoIDCashTermin))
 									{
 										verarbeiteteTermine.Add(gutschriftsTermin.AutoIDCashTermin, gutschriftsTermin);
 										DataTable ustTabelle = Helpers.getdtUmsatzsteuerFromString(gutschriftsTermin.UmsatzsteuerDetailBetraege);

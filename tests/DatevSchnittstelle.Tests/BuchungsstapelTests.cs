@@ -204,6 +204,22 @@ namespace DatevSchnittstelle.Tests
             }
         }
 
+        /// <summary>A credit note whose group also holds an entry of an invoice group booked before it: in both versions of the batch.</summary>
+        [Theory]
+        [InlineData("createBuchungsstapel")]
+        [InlineData("createBuchungsstapelWithCustomerOverwriteRules")]
+        public void GutschriftMitGliedEinerRechnung_BuchtJedesGliedEinmal(string version)
+        {
+            string daten = Testdaten.Stamm + Termin(1, 1, 3, 1001, 119m, "19:100.00", "119.00", "<GroupForGutschrift>2001</GroupForGutschrift>") +
+                Termin(2, 1, 3, 0, 59.5m, "19:50.00", null, "<GroupForGutschrift>2001</GroupForGutschrift><UrsprungsrechungsID>1</UrsprungsrechungsID><IsGutschrift>true</IsGutschrift>");
+            using (var dialoge = new Dialoge())
+            using (var fenster = Fenster(daten, Umgebung.Datev()))
+            {
+                Umgebung.Aufrufen(fenster, version, false);
+                Assert.Equal(new[] { "119,00|S|RE1001", "59,50|H|GU2001" }, Zeilen(fenster.buchungsstapel, 0, 1, 10));
+            }
+        }
+
         [Theory]
         [InlineData(null, null, true, "Sie müssen erst das Buchungsjahr und den Monat auswählen")]
         [InlineData("2024", null, true, "Sie müssen erst einen Buchungsmonat auswählen")]
