@@ -1312,7 +1312,7 @@ namespace DatevSchnittstelle
                                     var buchung = new Buchungsstapel();
                                     var brutto = Convert.ToDecimal(item["BruttoBetrag"].ToString());
                                     buchung.Umsatz = getCurVal(brutto);
-                                    buchung.Soll_haben_Kennzeichen = "S";
+                                    buchung.Soll_haben_Kennzeichen = "H";
                                     buchung.Konto = debitor;
                                     buchung.Belegdatum = belegDatum;
                                     buchung.Belegfeld1 = kursnummer;

@@ -1647,11 +1647,11 @@ namespace DatevSchnittstelle
 											differenzKorrigieren = false;
 										}
 										datensatz.Umsatz = this.getCurVal(umsatz);
-										// Cancelled invoices are booked on the debit side, the
-										// same as invoices. The "Storno" additional info marks
+										// Cancelled invoices are booked on the credit side, which
+										// reverses the invoice. The "Storno" additional info marks
 										// them, with the booking note or, if that is empty, the
 										// entry id as content.
-										datensatz.Soll_haben_Kennzeichen = "S";
+										datensatz.Soll_haben_Kennzeichen = "H";
 										datensatz.Konto = debitorKonto;
 										datensatz.Belegdatum = belegdatum;
 										datensatz.Belegfeld1 = rechnungsnummer;

@@ -43,7 +43,7 @@ namespace DatevSchnittstelle.Tests
             "21,40|S|10001|8300|0801|RE1003||200|",
             "59,50|H|10001|8400|0901|GU2001|310324|100|",
             "11,99|S|10002|8400|1101|RE1005|310324|100|",
-            "11,99|S|10002|8400|1001|RE1004|310324|100|Storno",
+            "11,99|H|10002|8400|1001|RE1004|310324|100|Storno",
         };
 
         static CKontenRahmen KontenNachSteuersatz()
@@ -204,19 +204,20 @@ namespace DatevSchnittstelle.Tests
             }
         }
 
-        /// <summary>A credit note whose group also holds an entry of an invoice group booked before it: in both versions of the batch.</summary>
+        /// <summary>A credit note whose group also holds an entry of an invoice group booked before it, and a cancelled invoice: in both versions of the batch.</summary>
         [Theory]
         [InlineData("createBuchungsstapel")]
         [InlineData("createBuchungsstapelWithCustomerOverwriteRules")]
-        public void GutschriftMitGliedEinerRechnung_BuchtJedesGliedEinmal(string version)
+        public void GutschriftMitGliedEinerRechnung_BuchtJedesGliedEinmal_StornoImHaben(string version)
         {
             string daten = Testdaten.Stamm + Termin(1, 1, 3, 1001, 119m, "19:100.00", "119.00", "<GroupForGutschrift>2001</GroupForGutschrift>") +
-                Termin(2, 1, 3, 0, 59.5m, "19:50.00", null, "<GroupForGutschrift>2001</GroupForGutschrift><UrsprungsrechungsID>1</UrsprungsrechungsID><IsGutschrift>true</IsGutschrift>");
+                Termin(2, 1, 3, 0, 59.5m, "19:50.00", null, "<GroupForGutschrift>2001</GroupForGutschrift><UrsprungsrechungsID>1</UrsprungsrechungsID><IsGutschrift>true</IsGutschrift>") +
+                Termin(3, 2, 5, 1004, 119m, "19:100.00", "119.00", "<entwertet>true</entwertet>");
             using (var dialoge = new Dialoge())
             using (var fenster = Fenster(daten, Umgebung.Datev()))
             {
                 Umgebung.Aufrufen(fenster, version, false);
-                Assert.Equal(new[] { "119,00|S|RE1001", "59,50|H|GU2001" }, Zeilen(fenster.buchungsstapel, 0, 1, 10));
+                Assert.Equal(new[] { "119,00|S|RE1001", "59,50|H|GU2001", "119,00|H|RE1004" }, Zeilen(fenster.buchungsstapel, 0, 1, 10));
             }
         }
 
