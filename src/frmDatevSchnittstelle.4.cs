@@ -278,8 +278,8 @@ namespace DatevSchnittstelle
 				}
 			}
 
-			//wenn der kontenrahmen das erlöskonto aus der config extrahiert!!!
-			if (Kontenrahmen.nutzeKontenrahmenErlöskonten == true && Kontenrahmen.ErlöskontenQuelle == CKontenRahmen.erloeskontenSource.FromConfig)
+			// when the revenue accounts above come from the VAT rate lookup
+			if (!(Kontenrahmen.nutzeKontenrahmenErlöskonten == false && Kontenrahmen.ErlöskontenQuelle == CKontenRahmen.erloeskontenSource.FromProducts))
 			{
 				foreach (var mCash in cT)
 				{

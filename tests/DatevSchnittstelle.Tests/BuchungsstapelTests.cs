@@ -176,6 +176,22 @@ namespace DatevSchnittstelle.Tests
             }
         }
 
+        [Fact]
+        public void Produktverkauf_KontoNachSteuersatz_BuchtDenBetragAufDiesesKonto()
+        {
+            string daten = Testdaten.Stamm +
+                "<tblTarifeTeilnehmer><AutoIDNMTeilnehmerTarife>3</AutoIDNMTeilnehmerTarife><RefToTeilnehmer>3</RefToTeilnehmer><RefIDToTarif>1</RefIDToTarif><tarifKind>Produktverkauf</tarifKind></tblTarifeTeilnehmer>" +
+                "<ProductInfo><AutoID>1</AutoID><ErloesKonto>8500</ErloesKonto><CostCentre>200</CostCentre></ProductInfo>" +
+                "<tblOrders><AutoID>1</AutoID><RefToTarif>3</RefToTarif><ProductInfos>1</ProductInfos><TotalPriceBrutto>21.40</TotalPriceBrutto><VAT>0.07</VAT></tblOrders>" +
+                Termin(4, 3, 3, 1003, 21.4m, "7:20.00", "21.40");
+            using (var dialoge = new Dialoge())
+            using (var fenster = Fenster(daten, Umgebung.Datev()))
+            {
+                Umgebung.Aufrufen(fenster, "createBuchungsstapel", false);
+                Assert.Equal(new[] { "21,40|8300" }, Zeilen(fenster.buchungsstapel, 0, 7));
+            }
+        }
+
         [Theory]
         [InlineData(false, new string[0])]
         [InlineData(true, new[] { "0,00|S|RE1001" })]
