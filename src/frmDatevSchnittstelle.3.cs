@@ -158,7 +158,7 @@ namespace DatevSchnittstelle
             }
             else
             {
-                if (pruefDate >= DateTime.Today)
+                if (pruefDate > DateTime.Today)
                 {
                     wj_start = (DateTime.Today.AddYears(-1).Year).ToString() + mon + tag;
                 }

@@ -152,13 +152,13 @@ namespace DatevSchnittstelle
 			}));
 			DateTime.Parse(wjTag + "." + wjMonat + "." + jahrHeute);
 			// The fiscal year start is derived as follows. Without a deviating fiscal year, it
-			// uses the period's year. Otherwise, if this year's start date is today or still
-			// ahead, it uses last year's start; if it has already passed, it uses this year's.
+			// uses the period's year. Otherwise, if this year's start date is still ahead, it
+			// uses last year's start; if it is today or has passed, it uses this year's.
 			if (PropertiesClass.nutzeKeinAbweichendesWirtschaftjahr)
 			{
 				wjBeginn = this.dateMinThisYear.Year.ToString() + wjMonat + wjTag;
 			}
-			else if (wjBeginnDiesesJahr >= DateTime.Today)
+			else if (wjBeginnDiesesJahr > DateTime.Today)
 			{
 				wjBeginn = DateTime.Today.AddYears(-1).Year.ToString() + wjMonat + wjTag;
 			}

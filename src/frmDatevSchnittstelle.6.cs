@@ -279,8 +279,8 @@ namespace DatevSchnittstelle
             string ab = tage + "." + monat + "." + DateTime.Today.Year;
             DateTime abdat = DateTime.Parse(ab);
             // This sets the fiscal-year start. On a calendar fiscal year, it takes the year of the
-            // period start. Otherwise, if this year's start date has not yet passed (today counts
-            // as not passed), last year is used. Example with a start of 1 July: on 15.03.2024 it
+            // period start. Otherwise, if this year's start date is still ahead (today counts
+            // as begun), last year is used. Example with a start of 1 July: on 15.03.2024 it
             // gives "20230701"; on 10.08.2024 it gives "20240701".
             if (PropertiesClass.nutzeKeinAbweichendesWirtschaftjahr)
             {
@@ -288,7 +288,7 @@ namespace DatevSchnittstelle
             }
             else
             {
-                if (abdat >= DateTime.Today)
+                if (abdat > DateTime.Today)
                 {
                     abDatum = (DateTime.Today.AddYears(-1)).Year.ToString() + monat + tage;
                 }
