@@ -158,7 +158,7 @@ namespace DatevSchnittstelle
             }
             else
             {
-                if (pruefDate >= DateTime.Today)
+                if (pruefDate > DateTime.Today)
                 {
                     wj_start = (DateTime.Today.AddYears(-1).Year).ToString() + mon + tag;
                 }
@@ -641,13 +641,13 @@ namespace DatevSchnittstelle
 
                             // Uses the same dictionary as the invoice groups, so an entry already
                             // booked as part of an invoice group is not booked again as a credit
-                            // note. Members are not filtered by entwertet or Mahnstufe. Add throws
-                            // if a member of this credit-note group is already in the dictionary.
+                            // note. Members are not filtered by entwertet or Mahnstufe. A member
+                            // already in the dictionary is skipped.
                             if (!groupForSummaryIntAlreadyUsed.ContainsKey(cT.AutoIDCashTermin) && cT.GroupForGutschrift > 0)
                             {
                                 foreach (tblCashTermine termin in cashXPCollection)
                                 {
-                                    if (termin.GroupForGutschrift == cT.GroupForGutschrift)
+                                    if (termin.GroupForGutschrift == cT.GroupForGutschrift && !groupForSummaryIntAlreadyUsed.ContainsKey(termin.AutoIDCashTermin))
                                     {
                                         groupForSummaryIntAlreadyUsed.Add(termin.AutoIDCashTermin, termin);
 
@@ -1312,7 +1312,7 @@ namespace DatevSchnittstelle
                                     var buchung = new Buchungsstapel();
                                     var brutto = Convert.ToDecimal(item["BruttoBetrag"].ToString());
                                     buchung.Umsatz = getCurVal(brutto);
-                                    buchung.Soll_haben_Kennzeichen = "S";
+                                    buchung.Soll_haben_Kennzeichen = "H";
                                     buchung.Konto = debitor;
                                     buchung.Belegdatum = belegDatum;
                                     buchung.Belegfeld1 = kursnummer;
@@ -1385,7 +1385,7 @@ namespace DatevSchnittstelle
                             {
                                 foreach (tblCashTermine termin in cashXPCollection)
                                 {
-                                    if (termin.GroupForGutschrift == cT.GroupForGutschrift)
+                                    if (termin.GroupForGutschrift == cT.GroupForGutschrift && !groupForSummaryIntAlreadyUsed.ContainsKey(termin.AutoIDCashTermin))
                                     {
                                         groupForSummaryIntAlreadyUsed.Add(termin.AutoIDCashTermin, termin);
 

@@ -152,13 +152,13 @@ namespace DatevSchnittstelle
 			}));
 			DateTime.Parse(wjTag + "." + wjMonat + "." + jahrHeute);
 			// The fiscal year start is derived as follows. Without a deviating fiscal year, it
-			// uses the period's year. Otherwise, if this year's start date is today or still
-			// ahead, it uses last year's start; if it has already passed, it uses this year's.
+			// uses the period's year. Otherwise, if this year's start date is still ahead, it
+			// uses last year's start; if it is today or has passed, it uses this year's.
 			if (PropertiesClass.nutzeKeinAbweichendesWirtschaftjahr)
 			{
 				wjBeginn = this.dateMinThisYear.Year.ToString() + wjMonat + wjTag;
 			}
-			else if (wjBeginnDiesesJahr >= DateTime.Today)
+			else if (wjBeginnDiesesJahr > DateTime.Today)
 			{
 				wjBeginn = DateTime.Today.AddYears(-1).Year.ToString() + wjMonat + wjTag;
 			}
@@ -806,12 +806,10 @@ namespace DatevSchnittstelle
 							{
 								foreach (tblCashTermine gutschriftsTermin in cashCollection)
 								{
-									if (gutschriftsTermin.GroupForGutschrift == cashTermin.GroupForGutschrift)
+									if (gutschriftsTermin.GroupForGutschrift == cashTermin.GroupForGutschrift && !verarbeiteteTermine.ContainsKey(gutschriftsTermin.AutoIDCashTermin))
 									{
-										// Add throws if a member of this credit note group was
-										// already recorded, for example by the invoice pass. This
-										// pass relies on credit note members not also being
-										// invoice group members processed earlier.
+										// A member already recorded, for example by the invoice
+										// pass, is skipped and not booked twice.
 										verarbeiteteTermine.Add(gutschriftsTermin.AutoIDCashTermin, gutschriftsTermin);
 										summeCash += gutschriftsTermin.CashBetrag;
 										DataTable ustTabelle = Helpers.getdtUmsatzsteuerFromString(gutschriftsTermin.UmsatzsteuerDetailBetraege);
@@ -1649,11 +1647,11 @@ namespace DatevSchnittstelle
 											differenzKorrigieren = false;
 										}
 										datensatz.Umsatz = this.getCurVal(umsatz);
-										// Cancelled invoices are booked on the debit side, the
-										// same as invoices. The "Storno" additional info marks
+										// Cancelled invoices are booked on the credit side, which
+										// reverses the invoice. The "Storno" additional info marks
 										// them, with the booking note or, if that is empty, the
 										// entry id as content.
-										datensatz.Soll_haben_Kennzeichen = "S";
+										datensatz.Soll_haben_Kennzeichen = "H";
 										datensatz.Konto = debitorKonto;
 										datensatz.Belegdatum = belegdatum;
 										datensatz.Belegfeld1 = rechnungsnummer;
@@ -1750,7 +1748,7 @@ namespace DatevSchnittstelle
 							{
 								foreach (tblCashTermine gutschriftsTermin in stornoCollection)
 								{
-									if (gutschriftsTermin.GroupForGutschrift == stornoTermin.GroupForGutschrift)
+									if (gutschriftsTermin.GroupForGutschrift == stornoTermin.GroupForGutschrift && !verarbeiteteTermine.ContainsKey(gutschriftsTermin.AutoIDCashTermin))
 									{
 										verarbeiteteTermine.Add(gutschriftsTermin.AutoIDCashTermin, gutschriftsTermin);
 										DataTable ustTabelle = Helpers.getdtUmsatzsteuerFromString(gutschriftsTermin.UmsatzsteuerDetailBetraege);

@@ -43,7 +43,7 @@ namespace DatevSchnittstelle.Tests
             "21,40|S|10001|8300|0801|RE1003||200|",
             "59,50|H|10001|8400|0901|GU2001|310324|100|",
             "11,99|S|10002|8400|1101|RE1005|310324|100|",
-            "11,99|S|10002|8400|1001|RE1004|310324|100|Storno",
+            "11,99|H|10002|8400|1001|RE1004|310324|100|Storno",
         };
 
         static CKontenRahmen KontenNachSteuersatz()
@@ -176,6 +176,22 @@ namespace DatevSchnittstelle.Tests
             }
         }
 
+        [Fact]
+        public void Produktverkauf_KontoNachSteuersatz_BuchtDenBetragAufDiesesKonto()
+        {
+            string daten = Testdaten.Stamm +
+                "<tblTarifeTeilnehmer><AutoIDNMTeilnehmerTarife>3</AutoIDNMTeilnehmerTarife><RefToTeilnehmer>3</RefToTeilnehmer><RefIDToTarif>1</RefIDToTarif><tarifKind>Produktverkauf</tarifKind></tblTarifeTeilnehmer>" +
+                "<ProductInfo><AutoID>1</AutoID><ErloesKonto>8500</ErloesKonto><CostCentre>200</CostCentre></ProductInfo>" +
+                "<tblOrders><AutoID>1</AutoID><RefToTarif>3</RefToTarif><ProductInfos>1</ProductInfos><TotalPriceBrutto>21.40</TotalPriceBrutto><VAT>0.07</VAT></tblOrders>" +
+                Termin(4, 3, 3, 1003, 21.4m, "7:20.00", "21.40");
+            using (var dialoge = new Dialoge())
+            using (var fenster = Fenster(daten, Umgebung.Datev()))
+            {
+                Umgebung.Aufrufen(fenster, "createBuchungsstapel", false);
+                Assert.Equal(new[] { "21,40|8300" }, Zeilen(fenster.buchungsstapel, 0, 7));
+            }
+        }
+
         [Theory]
         [InlineData(false, new string[0])]
         [InlineData(true, new[] { "0,00|S|RE1001" })]
@@ -201,6 +217,23 @@ namespace DatevSchnittstelle.Tests
             {
                 Umgebung.Aufrufen(fenster, "createBuchungsstapel", false);
                 Assert.Contains("59,50|H|1001|O-Rechnungsummer|GU2001|1", Zeilen(fenster.buchungsstapel, 0, 1, 10, 20, 21, 117));
+            }
+        }
+
+        /// <summary>A credit note whose group also holds an entry of an invoice group booked before it, and a cancelled invoice: in both versions of the batch.</summary>
+        [Theory]
+        [InlineData("createBuchungsstapel")]
+        [InlineData("createBuchungsstapelWithCustomerOverwriteRules")]
+        public void GutschriftMitGliedEinerRechnung_BuchtJedesGliedEinmal_StornoImHaben(string version)
+        {
+            string daten = Testdaten.Stamm + Termin(1, 1, 3, 1001, 119m, "19:100.00", "119.00", "<GroupForGutschrift>2001</GroupForGutschrift>") +
+                Termin(2, 1, 3, 0, 59.5m, "19:50.00", null, "<GroupForGutschrift>2001</GroupForGutschrift><UrsprungsrechungsID>1</UrsprungsrechungsID><IsGutschrift>true</IsGutschrift>") +
+                Termin(3, 2, 5, 1004, 119m, "19:100.00", "119.00", "<entwertet>true</entwertet>");
+            using (var dialoge = new Dialoge())
+            using (var fenster = Fenster(daten, Umgebung.Datev()))
+            {
+                Umgebung.Aufrufen(fenster, version, false);
+                Assert.Equal(new[] { "119,00|S|RE1001", "59,50|H|GU2001", "119,00|H|RE1004" }, Zeilen(fenster.buchungsstapel, 0, 1, 10));
             }
         }
 
