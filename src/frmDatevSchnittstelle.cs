@@ -158,8 +158,11 @@ namespace DatevSchnittstelle
 
             var query = new XPQuery<tblTeilnehmer>(DevExpress.Xpo.XpoDefault.Session);
             IQueryable<tblTeilnehmer> merchQuery = query.Where(c => c.isVeranstalter == true);
-            if (merchQuery.Count() > 1 && veranstalter != null)
+            // loadProps reads an organiser's settings files from the dictionaries, so they are
+            // filled whenever an organiser is handed on; the choice is offered with several only.
+            if (veranstalter != null)
             {
+                cbMandantenAuswahl.Enabled = merchQuery.Count() > 1;
                 foreach (var item in merchQuery)
                 {
                     string fileVeranstalter = string.Format(file, item.DisplayName);

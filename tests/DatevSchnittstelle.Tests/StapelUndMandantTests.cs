@@ -98,5 +98,21 @@ namespace DatevSchnittstelle.Tests
                 Assert.Equal(new[] { "Verarbeitung beendet", "Verarbeitung beendet" }, dialoge.Meldungen);
             }
         }
+
+        /// <summary>The one organiser of the data, handed on to the window: its settings files are read, no choice is offered.</summary>
+        [Fact]
+        public void EinVeranstalterUebergeben_LaedtSeineEinstellungen()
+        {
+            Umgebung.Daten(Testdaten.ZweiVeranstalter.Replace("Akademie Sued e.V.</OrganisationName><isVeranstalter>true", "Akademie Sued e.V.</OrganisationName><isVeranstalter>false"));
+            K3Daten.Data.centralTempDataStore.Instance().VeranstalterAuswahlFuerNachfolgeFenster = new XPQuery<tblTeilnehmer>(XpoDefault.Session).First(x => x.TNID == 1);
+            Umgebung.Einstellungen(Umgebung.Datev(), Umgebung.Kontenrahmen(), null, "Akademie Nord");
+            using (var dialoge = new Dialoge())
+            using (var fenster = Umgebung.Fenster())
+            {
+                Assert.Empty(dialoge.Meldungen);
+                Assert.Equal("1001", Umgebung.Feld<PropertiesForDatev>(fenster, "PropertiesClass").BeraterNummer);
+                Assert.False(Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cbMandantenAuswahl").Enabled);
+            }
+        }
     }
 }
