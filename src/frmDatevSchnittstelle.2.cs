@@ -156,9 +156,8 @@ namespace DatevSchnittstelle
 
             minXPC.Load();
 
-            // Counts every loaded booking here; the other overloads count only those with
-            // inBuchhaltungUebertragen = false.
-            unverarbeitetInsgesamt = minXPC.Count;
+            // Counts the bookings with inBuchhaltungUebertragen = false, as the other overloads do.
+            unverarbeitetInsgesamt = minXPC.Count(c => c.inBuchhaltungUebertragen == false);
 
             DateTime startJahr, startMonat, endeMonat;
 
@@ -177,20 +176,32 @@ namespace DatevSchnittstelle
                 minDate = minXPC.Where(cash => cash.dokErstelltAm > DateTime.Parse("01.01.1753") && cash.dokErstelltAm < DateTime.Today);
 
                 // Min and Max throw InvalidOperationException when no booking falls in the range;
-                // this overload has no catch for that.
-                dateMin = minDate.Min(x => x.dokErstelltAm);
-
-
-                dateMax = minDate.Max(x => x.dokErstelltAm);
+                // 01.01.1753 then stands for "no booking found", as in the other overloads.
+                try
+                {
+                    dateMin = minDate.Min(x => x.dokErstelltAm);
+                    dateMax = minDate.Max(x => x.dokErstelltAm);
+                }
+                catch
+                {
+                    dateMin = DateTime.Parse("01.01.1753");
+                    dateMax = DateTime.Parse("01.01.1753");
+                }
             }
             else
             {
                 minDate = minXPC.Where(cash => cash.Ausfuehrungstermin > DateTime.Parse("01.01.1753") && cash.Ausfuehrungstermin < DateTime.Today);
 
-                dateMin = minDate.Min(x => x.Ausfuehrungstermin);
-
-
-                dateMax = minDate.Max(x => x.Ausfuehrungstermin);
+                try
+                {
+                    dateMin = minDate.Min(x => x.Ausfuehrungstermin);
+                    dateMax = minDate.Max(x => x.Ausfuehrungstermin);
+                }
+                catch
+                {
+                    dateMin = DateTime.Parse("01.01.1753");
+                    dateMax = DateTime.Parse("01.01.1753");
+                }
             }
             string YearDB;
 

@@ -22,5 +22,20 @@ namespace DatevSchnittstelle.Tests
                 Assert.Empty(dialoge.Meldungen);
             }
         }
+
+        /// <summary>Without any booking the window still offers the years from the fiscal-year start.</summary>
+        [Fact]
+        public void Start_OhneBuchungen_ZeigtJahre()
+        {
+            Umgebung.Daten(Testdaten.Stamm);
+            Umgebung.Einstellungen(Umgebung.Datev(), Umgebung.Kontenrahmen());
+            using (var dialoge = new Dialoge())
+            using (var fenster = Umgebung.Fenster())
+            {
+                var jahre = Umgebung.Feld<DevExpress.XtraEditors.ComboBoxEdit>(fenster, "cboBuchungsJahre");
+                Assert.Contains("2024", ((System.Windows.Forms.ComboBox)jahre).Items.Cast<object>().Select(x => x.ToString()));
+                Assert.Empty(dialoge.Meldungen);
+            }
+        }
     }
 }
