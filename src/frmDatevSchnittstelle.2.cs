@@ -47,9 +47,10 @@ namespace DatevSchnittstelle
             dtTemp.Rows.Add(dr);
             dr = dtTemp.NewRow();
 
-            // The February row is fixed when the table is built, from DateTime.Now, so a table
-            // built in a leap year gives 29.02. for every year it is later used with.
-            if (DateTime.IsLeapYear(DateTime.Now.Year) == true)
+            // The February row follows the year the table is read with: the running month's year,
+            // else the chosen year; readers of the table build it anew before they use it.
+            int jahr = aktuellerMonat || cboBuchungsJahre.SelectedItem == null ? DateTime.Now.Year : Convert.ToInt32(cboBuchungsJahre.SelectedItem.ToString());
+            if (DateTime.IsLeapYear(jahr) == true)
             {
                 dr[0] = "0201";
                 dr[1] = "0229";
@@ -62,8 +63,7 @@ namespace DatevSchnittstelle
                 dr[0] = "0201";
                 dr[1] = "0228";
                 dr[2] = "Februar";
-                // In non-leap years February ends on the 28th; the year tested is the current
-                // calendar year, not the year being exported.
+                // In non-leap years February ends on the 28th.
                 dr[3] = "01.02.";
                 dr[4] = "28.02.";
             }
@@ -254,9 +254,8 @@ namespace DatevSchnittstelle
                         // selected year or organiser.
                         unverarbeitetInsgesamt = minXPC.Count;
 
-                        // Both bounds are exclusive, so bookings exactly at 01.01. 00:00 and on
-                        // 31.12. after midnight fall outside the year.
-                        var minDate2 = minXPC.Where(cash => cash.dokErstelltAm > dateMinThisYear && cash.dokErstelltAm < dateMaxThisYear);
+                        // From 01.01. 00:00 up to the end of 31.12.
+                        var minDate2 = minXPC.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm < dateMaxThisYear.AddDays(1));
                         if (this.veranstalter != null)
                         {
                             minDate2 = minDate2.Where(c => c.VeranstalterAdresse == this.veranstalter);
@@ -326,9 +325,8 @@ namespace DatevSchnittstelle
 
                         if (this.PropertiesClass.SchnittstellenDatumsEintrag == PropertiesForDatev.rechnungsdatumModus.nutzeDatumDokumentenErstellung)
                         {
-                            // Inclusive bounds compare against midnight, so bookings later on the
-                            // last day are excluded.
-                            minDate = minXPC.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm <= dateMaxThisYear);
+                            // The last day counts up to its end, not only its midnight.
+                            minDate = minXPC.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm < dateMaxThisYear.AddDays(1));
 
 
                             if (this.veranstalter != null)
@@ -348,12 +346,19 @@ namespace DatevSchnittstelle
                         }
                         else
                         {
-                            // Execution-date mode uses exclusive bounds and has no organiser
-                            // filter and no catch for an empty range.
-                            minDate = minXPC.Where(cash => cash.Ausfuehrungstermin > dateMinThisYear && cash.Ausfuehrungstermin < dateMaxThisYear);
+                            // Execution-date mode has no organiser filter.
+                            minDate = minXPC.Where(cash => cash.Ausfuehrungstermin >= dateMinThisYear && cash.Ausfuehrungstermin < dateMaxThisYear.AddDays(1));
 
-                            dateMin = minDate.Min(x => x.Ausfuehrungstermin);
-                            dateMax = minDate.Max(x => x.Ausfuehrungstermin);
+                            try
+                            {
+                                dateMin = minDate.Min(x => x.Ausfuehrungstermin);
+                                dateMax = minDate.Max(x => x.Ausfuehrungstermin);
+                            }
+                            catch
+                            {
+                                dateMin = DateTime.Parse("01.01.1753");
+                                dateMax = DateTime.Parse("01.01.1753");
+                            }
                         }
                         // The label shows the computed period bounds, not the first and last
                         // booking found.
@@ -377,14 +382,15 @@ namespace DatevSchnittstelle
                 DateTime endBuchungsjahr = startBuchungsjahr.AddDays(-1);
                 string startingDay = string.Empty;
                 string endingDay = string.Empty;
+                Monate = createdtMonate();
                 foreach (System.Data.DataRow dr in Monate.Rows)
                 {
                     // The month is matched by its German name from the Monat column; with no match
                     // startingDay stays empty and the parse below fails.
                     if (dr[2].ToString() == month)
                     {
-                        DateTime dateStartMonth = DateTime.Parse(dr[3].ToString() + "." + year);
-                        DateTime dateEndMonth = DateTime.Parse(dr[4].ToString() + "." + year);
+                        DateTime dateStartMonth = DateTime.Parse(dr[3].ToString() + year);
+                        DateTime dateEndMonth = DateTime.Parse(dr[4].ToString() + year);
                         startingDay = dr[3].ToString();
                         endingDay = dr[4].ToString();
                     }
@@ -410,7 +416,7 @@ namespace DatevSchnittstelle
                         dateMax = DateTime.Parse("01.01.1753");
                         if (this.PropertiesClass.SchnittstellenDatumsEintrag == PropertiesForDatev.rechnungsdatumModus.nutzeDatumDokumentenErstellung)
                         {
-                            minDate = minXPC.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm <= dateMaxThisYear);
+                            minDate = minXPC.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm < dateMaxThisYear.AddDays(1));
 
 
                             if (this.veranstalter != null)
@@ -433,10 +439,18 @@ namespace DatevSchnittstelle
                         }
                         else
                         {
-                            minDate = minXPC.Where(cash => cash.Ausfuehrungstermin > dateMinThisYear && cash.Ausfuehrungstermin < dateMaxThisYear);
+                            minDate = minXPC.Where(cash => cash.Ausfuehrungstermin >= dateMinThisYear && cash.Ausfuehrungstermin < dateMaxThisYear.AddDays(1));
 
-                            dateMin = minDate.Min(x => x.Ausfuehrungstermin);
-                            dateMax = minDate.Max(x => x.Ausfuehrungstermin);
+                            try
+                            {
+                                dateMin = minDate.Min(x => x.Ausfuehrungstermin);
+                                dateMax = minDate.Max(x => x.Ausfuehrungstermin);
+                            }
+                            catch
+                            {
+                                dateMin = DateTime.Parse("01.01.1753");
+                                dateMax = DateTime.Parse("01.01.1753");
+                            }
                         }
                         this.labelControl1.Text =
                             "<b>erster Tag: </b> " + dateMinThisYear.ToShortDateString() + "</br></br>" +

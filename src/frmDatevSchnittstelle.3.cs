@@ -29,6 +29,7 @@ namespace DatevSchnittstelle
             string maxMonthForExportCur = String.Empty;
             string minMonthForExportCur = String.Empty;
             Header buchungsstapelHeader = new Header();
+            Monate = createdtMonate();
             if (this.aktuellerMonat)
             {
                 // Monate rows are indexed by month minus one. Columns 3 and 4 are joined with "."

@@ -17,6 +17,7 @@ namespace DatevSchnittstelle
 			string von = string.Empty;
 			string bis = string.Empty;
 			Header dheader = new Header();
+			Monate = createdtMonate();
 			if (this.aktuellerMonat)
 			{
 				// The month table is indexed by month minus one. Columns 3 and 4 hold day.month

@@ -173,6 +173,7 @@ namespace DatevSchnittstelle
             string datum1 = string.Empty;
             string datum2 = string.Empty;
             Header headerZuUebertragen = new Header();
+            Monate = createdtMonate();
             if (aktuellerMonat == true)
             {
                 // The month table has one row per month, in calendar order, so the row index is

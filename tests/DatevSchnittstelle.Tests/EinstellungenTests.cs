@@ -112,5 +112,65 @@ namespace DatevSchnittstelle.Tests
                 Assert.Empty(dialoge.Meldungen);
             }
         }
+
+        /// <summary>
+        /// February ends on the 29th in a leap year and on the 28th otherwise, whatever year it is
+        /// today: the month shows it, and the batch of February 2024 holds the entry of the 29th.
+        /// </summary>
+        [Fact]
+        public void Februar_EndetNachDemGewaehltenJahr()
+        {
+            Umgebung.Daten(Testdaten.ZweiVeranstalter + Testdaten.Rechnung(4, 3, 1, 1003, "2024-02-29"));
+            PropertiesForDatev datev = Umgebung.Datev();
+            datev.BeginnDesGeschaeftsjahres = new DateTime(2023, 1, 1);
+            Umgebung.Einstellungen(datev, Umgebung.Kontenrahmen());
+            using (var dialoge = new Dialoge())
+            using (var fenster = Umgebung.Fenster())
+            {
+                var label = Umgebung.Feld<Label>(fenster, "labelControl1");
+                var jahre = Umgebung.Feld<ComboBox>(fenster, "cboBuchungsJahre");
+                var monate = Umgebung.Feld<ComboBox>(fenster, "cboBuchungsMonat");
+                jahre.SelectedItem = "2023";
+                monate.SelectedItem = "Februar";
+                Assert.Contains("<b>letzter Tag: </b>28.02.2023", label.Text);
+                jahre.SelectedItem = "2024";
+                monate.SelectedItem = "Februar";
+                Assert.Equal("<b>erster Tag: </b> 01.02.2024</br></br><b>letzter Tag: </b>29.02.2024</br></br><b>unverarbeitete Buchungen: </b>1", label.Text);
+                LaufendeDatenTests.Ziel(dialoge);
+                Umgebung.Klicken(fenster, "btnBuchungsstapelProbe_Click");
+                Assert.Contains("\"RE1003\"", fenster.buchungsstapel);
+            }
+        }
+
+        /// <summary>
+        /// With a fiscal year of its own (October to September), in either date mode: a year and a
+        /// month without bookings show their period, and a booking during the last day of the
+        /// fiscal year counts for that year.
+        /// </summary>
+        [Theory]
+        [InlineData(PropertiesForDatev.rechnungsdatumModus.nutzeDatumDokumentenErstellung)]
+        [InlineData(PropertiesForDatev.rechnungsdatumModus.nutzeDatumAusfuehrungstermin)]
+        public void AbweichendesJahr_LeeresJahrUndLetzterTag(PropertiesForDatev.rechnungsdatumModus modus)
+        {
+            Umgebung.Daten(Testdaten.ZweiVeranstalter + Testdaten.Rechnung(4, 3, 1, 1003, "2025-09-30T10:00:00"));
+            PropertiesForDatev datev = Umgebung.Datev();
+            datev.nutzeKeinAbweichendesWirtschaftjahr = false;
+            datev.BeginnDesGeschaeftsjahres = new DateTime(2023, 10, 1);
+            datev.SchnittstellenDatumsEintrag = modus;
+            Umgebung.Einstellungen(datev, Umgebung.Kontenrahmen());
+            using (var dialoge = new Dialoge())
+            using (var fenster = Umgebung.Fenster())
+            {
+                var label = Umgebung.Feld<Label>(fenster, "labelControl1");
+                var jahre = Umgebung.Feld<ComboBox>(fenster, "cboBuchungsJahre");
+                jahre.SelectedItem = "2025";
+                Assert.Contains("<b>letzter Tag: </b>30.09.2026", label.Text);
+                Umgebung.Feld<ComboBox>(fenster, "cboBuchungsMonat").SelectedItem = "Januar";
+                Assert.Contains("<b>letzter Tag: </b>31.01.2025", label.Text);
+                jahre.SelectedItem = "2024";
+                Assert.Equal(new DateTime(2025, 9, 30, 10, 0, 0), Umgebung.Feld<DateTime>(fenster, "dateMax"));
+                Assert.Empty(dialoge.Meldungen);
+            }
+        }
     }
 }
