@@ -545,7 +545,8 @@ namespace DatevSchnittstelle
             }
             var endTest = DateTime.Parse(WJday + "." + WJmonth + "." + DateTime.Today.Year.ToString());
             var EndDate = DateTime.Parse(WJday + "." + WJmonth + "." + year);
-            var year2 = DateTime.Today.Year.ToString();
+            // a fiscal year that starts later in the calendar year began in the year before
+            var year2 = (endTest > DateTime.Today ? DateTime.Today.Year - 1 : DateTime.Today.Year).ToString();
             tester = year2 + WJmonth + WJday;
             head.WJ_Beginn = tester;
             head.Sachkontenlaenge = PropertiesClass.Sachkontenlaenge.ToString();
@@ -655,7 +656,7 @@ namespace DatevSchnittstelle
                                     if (item.TeilnehmerBank.Count > 0)
                                     {
                                         stamm.IBAN_Nr1 = item.TeilnehmerBank[0].IBANCode;
-                                        if (item.TeilnehmerBank[0].Bank.Length > 29)
+                                        if (item.TeilnehmerBank[0].Bank != null && item.TeilnehmerBank[0].Bank.Length > 29)
                                         {
                                             stamm.Bankbezeichnung1 = item.TeilnehmerBank[0].Bank.Substring(0, 29);
                                         }

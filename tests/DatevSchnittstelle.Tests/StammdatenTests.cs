@@ -10,7 +10,8 @@ namespace DatevSchnittstelle.Tests
         [Fact]
         public void StammdatenErzeugen_SchreibtJedenDebitorMitAdresseUndBank()
         {
-            Umgebung.Daten(Testdaten.ZweiVeranstalter);
+            // Zander's bank entry has no bank name
+            Umgebung.Daten(Testdaten.ZweiVeranstalter + "<tblTeilnehmerBank><AutoID>2</AutoID><Teilnehmer>5</Teilnehmer><IBANCode>DE89370400440532013000</IBANCode></tblTeilnehmerBank>");
             Umgebung.Einstellungen(Umgebung.Datev(), Umgebung.Kontenrahmen());
             string ziel = Path.Combine(Path.GetTempPath(), "datev-ziel-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(ziel);
@@ -28,6 +29,7 @@ namespace DatevSchnittstelle.Tests
             Assert.True(zeilen[2].Contains("\"Hafenstraße 5\""), zeilen[2]);
             Assert.Contains("DE02200505501015871393", zeilen[2]);
             Assert.StartsWith("10002;\"Zander GmbH", zeilen[3]);
+            Assert.Contains("DE89370400440532013000", zeilen[3]);
         }
     }
 }
