@@ -368,7 +368,6 @@ namespace DatevSchnittstelle
 
                         buchungsstapelConfig = (BuchungsstapelConfig)bformatter.Deserialize(stream);
                         stream.Close();
-                        Kontorahmen = true;
                     }
                 }
                 else
@@ -392,7 +391,6 @@ namespace DatevSchnittstelle
 
                         buchungsstapelConfig = (BuchungsstapelConfig)bformatter.Deserialize(stream);
                         stream.Close();
-                        Kontorahmen = true;
                     }
                 }
                 else
