@@ -158,8 +158,11 @@ namespace DatevSchnittstelle
 
             var query = new XPQuery<tblTeilnehmer>(DevExpress.Xpo.XpoDefault.Session);
             IQueryable<tblTeilnehmer> merchQuery = query.Where(c => c.isVeranstalter == true);
-            if (merchQuery.Count() > 1 && veranstalter != null)
+            // loadProps reads an organiser's settings files from the dictionaries, so they are
+            // filled whenever an organiser is handed on; the choice is offered with several only.
+            if (veranstalter != null)
             {
+                cbMandantenAuswahl.Enabled = merchQuery.Count() > 1;
                 foreach (var item in merchQuery)
                 {
                     string fileVeranstalter = string.Format(file, item.DisplayName);
@@ -365,7 +368,6 @@ namespace DatevSchnittstelle
 
                         buchungsstapelConfig = (BuchungsstapelConfig)bformatter.Deserialize(stream);
                         stream.Close();
-                        Kontorahmen = true;
                     }
                 }
                 else
@@ -389,7 +391,6 @@ namespace DatevSchnittstelle
 
                         buchungsstapelConfig = (BuchungsstapelConfig)bformatter.Deserialize(stream);
                         stream.Close();
-                        Kontorahmen = true;
                     }
                 }
                 else
@@ -542,7 +543,8 @@ namespace DatevSchnittstelle
             }
             var endTest = DateTime.Parse(WJday + "." + WJmonth + "." + DateTime.Today.Year.ToString());
             var EndDate = DateTime.Parse(WJday + "." + WJmonth + "." + year);
-            var year2 = DateTime.Today.Year.ToString();
+            // a fiscal year that starts later in the calendar year began in the year before
+            var year2 = (endTest > DateTime.Today ? DateTime.Today.Year - 1 : DateTime.Today.Year).ToString();
             tester = year2 + WJmonth + WJday;
             head.WJ_Beginn = tester;
             head.Sachkontenlaenge = PropertiesClass.Sachkontenlaenge.ToString();
@@ -652,7 +654,7 @@ namespace DatevSchnittstelle
                                     if (item.TeilnehmerBank.Count > 0)
                                     {
                                         stamm.IBAN_Nr1 = item.TeilnehmerBank[0].IBANCode;
-                                        if (item.TeilnehmerBank[0].Bank.Length > 29)
+                                        if (item.TeilnehmerBank[0].Bank != null && item.TeilnehmerBank[0].Bank.Length > 29)
                                         {
                                             stamm.Bankbezeichnung1 = item.TeilnehmerBank[0].Bank.Substring(0, 29);
                                         }
