@@ -439,7 +439,7 @@ namespace DatevSchnittstelle
         }
 
 
-        PropertiesForDatev.belgfeld2Belegung belegfeld2;
+        belgfeld2Belegung belegfeld2;
 
         public belgfeld2Belegung Belegfeld2 { get => belegfeld2; set => belegfeld2 = value; }
 

@@ -19,7 +19,7 @@ namespace DatevSchnittstelle
 {
     public class SmatConfig : XtraForm
     {
-        private string @file = Path.Combine(K3Daten.streamHelper.AssemblyDirectory, @"datev\datevSmartConfig{0}.pop"); 
+        private string file = Path.Combine(K3Daten.streamHelper.AssemblyDirectory, @"datev\datevSmartConfig{0}.pop"); 
         private string fileNormal = Path.Combine(K3Daten.streamHelper.AssemblyDirectory, @"datev\datevSmartConfig.pop");
         private static string TLS_ErstDateispeichern = "Sie müssen erst eine Datei speichern, bebvor Sie diese durch die DB verteilen";
         private BuchungsstapelConfig buchungsstapelConfig = null;
@@ -51,7 +51,7 @@ namespace DatevSchnittstelle
             if (string.IsNullOrEmpty(veranstaltername))
                 file = fileNormal;
             else
-                file = string.Format(@file, veranstaltername);
+                file = string.Format(file, veranstaltername);
 
             FileInfo fileInfo = new FileInfo(file);
 

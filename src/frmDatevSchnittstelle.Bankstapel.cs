@@ -340,9 +340,7 @@ namespace DatevSchnittstelle
                     if (i > 1)
                     {
 
-                        var position = zeile;
-
-                        var items = Helpers.convertToList(position);
+                        var items = Helpers.convertToList(zeile);
 
 
 
@@ -353,7 +351,7 @@ namespace DatevSchnittstelle
                         string rechnungsnummer = items[8];
                         rechnungsnummer = rechnungsnummer.Replace("RE", "");
                         rechnungsnummer = rechnungsnummer.Replace("\"", "");
-                        int.TryParse(rechnungsnummer.ToString(), out RENummer);
+                        int.TryParse(rechnungsnummer, out RENummer);
 
 
                         var Betrag = items[0];
@@ -361,9 +359,7 @@ namespace DatevSchnittstelle
                         // The amount uses a decimal comma and is read with the invariant culture
                         // after swapping the comma for a dot, so "123,45" becomes 123.45m. A value
                         // with a thousands separator, or one that is not a number, throws here.
-                        var betregTest = Betrag.Replace(",", ".");
-
-                        decimal BetragDec = Convert.ToDecimal(betregTest, CultureInfo.InvariantCulture);
+                        decimal BetragDec = Convert.ToDecimal(Betrag.Replace(",", "."), CultureInfo.InvariantCulture);
 
 
                         var Datum = items[7];
@@ -387,7 +383,7 @@ namespace DatevSchnittstelle
                         DateTime valutaDate = DateTime.Parse(dateTransferred + "." + DateTime.Today.Year.ToString());
                         if (valutaDate > DateTime.Today) valutaDate = valutaDate.AddYears(-1);
 
-                        DatevEinlesen datev = new DatevEinlesen
+                        DatevEinlesen buchung = new DatevEinlesen
                         {
                             RENummer = RENummer.ToString(),
                             Betrag = BetragDec,
@@ -395,7 +391,7 @@ namespace DatevSchnittstelle
                             BuchungsKonto = Konto
                         };
 
-                        lstDatevEinlesenMain.Add(datev);
+                        lstDatevEinlesenMain.Add(buchung);
                     }
 
                     i++;
@@ -473,7 +469,7 @@ namespace DatevSchnittstelle
         {
 
             // Both base settings must be in place before a batch can be built.
-            if (!datev | !Kontorahmen)
+            if (!datevGeladen | !kontenrahmenGeladen)
             {
                 MessageBox.Show(TLS_Grundlagendatenerstellen);
                 return;
@@ -518,7 +514,7 @@ namespace DatevSchnittstelle
         /// </summary>
         private void btnGetSelect3edStapelNumber_Click(object sender, EventArgs e)
         {
-            if (!datev | !Kontorahmen)
+            if (!datevGeladen | !kontenrahmenGeladen)
             {
                 MessageBox.Show(TLS_Grundlagendatenerstellen);
             }

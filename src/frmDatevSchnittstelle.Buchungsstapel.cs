@@ -120,13 +120,13 @@ namespace DatevSchnittstelle
 				tagHeute = "0" + tagHeute;
 			}
 			string datumHeute = jahrHeute + monatHeute + tagHeute;
-			string shortTimeString = DateTime.Now.ToShortTimeString();
+			string uhrzeit = DateTime.Now.ToShortTimeString();
 			datumHeute = datumHeute.Replace(".", string.Empty);
-			shortTimeString = DateTime.Now.ToLongTimeString();
-			shortTimeString = shortTimeString.Replace(":", string.Empty);
+			uhrzeit = DateTime.Now.ToLongTimeString();
+			uhrzeit = uhrzeit.Replace(":", string.Empty);
 			// The creation timestamp is built as yyyyMMdd followed by the long time without colons
 			// and a fixed suffix. The time part depends on the machine's time format.
-			string erzeugtAm = datumHeute + shortTimeString + "237";
+			string erzeugtAm = datumHeute + uhrzeit + "237";
 			dheader.Erzeugt_am = erzeugtAm + string.Empty;
 			dheader.Importiert = string.Empty;
 			dheader.Herkunft = "RE";
@@ -220,12 +220,12 @@ namespace DatevSchnittstelle
 						// Regular run: documents created in the period, with no dunning level,
 						// whose tariff is not excluded. This is narrowed to the selected organiser
 						// afterwards if one is set.
-						this.minDate = (from cash in cashCollection
+						this.termineImZeitraum = (from cash in cashCollection
 							where cash.dokErstelltAm >= this.dateMinThisYear && cash.dokErstelltAm <= this.dateMaxThisYear && cash.Mahnstufe == 0 && !PropertiesClass.ExcludedTarifIDs.Contains(cash.ReferenzTeilnehmerTarif.RefIDToTarif.AutoIDMitgliedschaft)
 							select cash).ToList<tblCashTermine>();
 						if (this.veranstalter != null)
 						{
-							this.minDate = from c1 in this.minDate
+							this.termineImZeitraum = from c1 in this.termineImZeitraum
 								where c1.VeranstalterAdresseID == this.veranstalter.TNID
 								select c1;
 						}
@@ -234,11 +234,11 @@ namespace DatevSchnittstelle
 					{
 						// Re-export of an existing batch: every non-cancelled entry carrying that
 						// batch number, regardless of the transferred flag or the date.
-						this.minDate = (from x in cashCollection
+						this.termineImZeitraum = (from x in cashCollection
 							where x.BuchhaltungsstapelNummer == this.StapelID && !x.entwertet
 							select x).ToList<tblCashTermine>();
 					}
-					foreach (tblCashTermine cashTermin in this.minDate)
+					foreach (tblCashTermine cashTermin in this.termineImZeitraum)
 					{
 						decimal summeCash = 0m;
 						// Entries are exported only if not yet transferred, processed, and with
@@ -301,9 +301,9 @@ namespace DatevSchnittstelle
 								}
 								if (cashTermin.ReferenzTeilnehmerTarif.tarifKind == tblMitgliedschaft.tarifArt.Produktverkauf)
 								{
-									IEnumerable<tblCashTermine> produktTermine = from cInMindate in this.minDate
-										where cInMindate.GroupForSummaryInt == cashTermin.GroupForSummaryInt && !cInMindate.entwertet
-										select cInMindate;
+									IEnumerable<tblCashTermine> produktTermine = from termin in this.termineImZeitraum
+										where termin.GroupForSummaryInt == cashTermin.GroupForSummaryInt && !termin.entwertet
+										select termin;
 									// For product sales, all non-cancelled members of the group
 									// from the current selection are passed on together. That
 									// method builds their lines itself.
@@ -344,13 +344,12 @@ namespace DatevSchnittstelle
 											}
 										}
 										string tarifKennung = "V" + cashTermin.ReferenzTeilnehmerTarif.AutoIDNMTeilnehmerTarife.ToString();
-										int length = tarifKennung.Length;
 										// The tariff text is shortened so that text plus "V"+id
 										// fits into 12 characters. For example, id 345 gives
 										// "V345" (length 4), so at most 8 characters of
 										// description are kept. If the id alone is 12 or longer,
 										// no description is left.
-										tarifBeschreibung = tarifBeschreibung.Substring(0, Math.Max(0, Math.Min(tarifBeschreibung.Length, 12 - length)));
+										tarifBeschreibung = tarifBeschreibung.Substring(0, Math.Max(0, Math.Min(tarifBeschreibung.Length, 12 - tarifKennung.Length)));
 										kursBezeichnung = tarifBeschreibung + tarifKennung;
 										// Appending the mapped course number can take the text
 										// past 12 characters again. It is trimmed to 12 later,
@@ -378,7 +377,7 @@ namespace DatevSchnittstelle
 											{
 												DateTime kursEnde = (from x in kursZeiten
 													select x.EndTime).Max<DateTime>();
-												DateTime hilfsDatum = Convert.ToDateTime(kursEnde);
+												DateTime hilfsDatum = kursEnde;
 												// End of the service period month: take the month
 												// after the course end, go to its first day, then
 												// step back one day. For example, a course ending
@@ -517,15 +516,15 @@ namespace DatevSchnittstelle
 												// invoice on 10.05, the due date of 06.05 has
 												// already passed, so 10.05 + the alternative days is
 												// used.
-												DateTime faelligkeitVorKurs = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
+												DateTime faelligkeitVorKurs = kursBeginn.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
 												DateTime stichtag;
 												if (faelligkeitVorKurs >= cashTermin.dokErstelltAm)
 												{
-													stichtag = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
+													stichtag = kursBeginn.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
 												}
 												else
 												{
-													stichtag = cashTermin.dokErstelltAm.AddDays((double)PropertiesClass.AlternativeFaelligkeitBeiUeberschreitenDerUrspruenglichenFaelligkeitDurchRechnungslegung);
+													stichtag = cashTermin.dokErstelltAm.AddDays(PropertiesClass.AlternativeFaelligkeitBeiUeberschreitenDerUrspruenglichenFaelligkeitDurchRechnungslegung);
 												}
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
@@ -699,8 +698,7 @@ namespace DatevSchnittstelle
 										{
 											// Hyphens are removed from the course number before it
 											// is written as cost centre 2.
-											string costCentre = cashTermin.Kursnummer.Replace("-", string.Empty);
-											datensatz.Kost2_Kostenstelle = costCentre;
+											datensatz.Kost2_Kostenstelle = cashTermin.Kursnummer.Replace("-", string.Empty);
 										}
 										DataRow kontoZeileVeranstalter = null;
 										dict_VeranstalterIDMitBonitasKonto.TryGetValue(veranstalterAdresseID, out kontoZeileVeranstalter);
@@ -824,9 +822,9 @@ namespace DatevSchnittstelle
 								}
 								if (cashTermin.ReferenzTeilnehmerTarif.tarifKind == tblMitgliedschaft.tarifArt.Produktverkauf)
 								{
-									IEnumerable<tblCashTermine> produktTermine = from cInMindate in this.minDate
-										where cInMindate.GroupForGutschrift == cashTermin.GroupForGutschrift && !cInMindate.entwertet
-										select cInMindate;
+									IEnumerable<tblCashTermine> produktTermine = from termin in this.termineImZeitraum
+										where termin.GroupForGutschrift == cashTermin.GroupForGutschrift && !termin.entwertet
+										select termin;
 									this.CreateDatevDataRowProducts(produktTermine.ToList<tblCashTermine>(), unitOfWork, false);
 								}
 								else
@@ -870,8 +868,7 @@ namespace DatevSchnittstelle
 											}
 										}
 										string tarifKennung = "V" + cashTermin.ReferenzTeilnehmerTarif.AutoIDNMTeilnehmerTarife.ToString();
-										int length = tarifKennung.Length;
-										tarifBeschreibung = tarifBeschreibung.Substring(0, Math.Max(0, Math.Min(tarifBeschreibung.Length, 12 - length)));
+										tarifBeschreibung = tarifBeschreibung.Substring(0, Math.Max(0, Math.Min(tarifBeschreibung.Length, 12 - tarifKennung.Length)));
 										kursBezeichnung = tarifBeschreibung + tarifKennung;
 										if (gemappterKurs != null)
 										{
@@ -939,7 +936,7 @@ namespace DatevSchnittstelle
 											{
 												DateTime kursEnde = (from x in kursZeiten
 													select x.EndTime).Max<DateTime>();
-												DateTime hilfsDatum = Convert.ToDateTime(kursEnde);
+												DateTime hilfsDatum = kursEnde;
 												hilfsDatum = this.FirstDateOfTheMonth(hilfsDatum.AddMonths(1));
 												DateTime stichtag = hilfsDatum.AddDays(-1.0);
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
@@ -1056,15 +1053,15 @@ namespace DatevSchnittstelle
 											{
 												DateTime kursBeginn = (from x in kursZeiten
 													select x.StartTime).Min<DateTime>();
-												DateTime faelligkeitVorKurs = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
+												DateTime faelligkeitVorKurs = kursBeginn.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
 												DateTime stichtag;
 												if (faelligkeitVorKurs >= cashTermin.dokErstelltAm)
 												{
-													stichtag = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
+													stichtag = kursBeginn.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
 												}
 												else
 												{
-													stichtag = cashTermin.dokErstelltAm.AddDays((double)PropertiesClass.AlternativeFaelligkeitBeiUeberschreitenDerUrspruenglichenFaelligkeitDurchRechnungslegung);
+													stichtag = cashTermin.dokErstelltAm.AddDays(PropertiesClass.AlternativeFaelligkeitBeiUeberschreitenDerUrspruenglichenFaelligkeitDurchRechnungslegung);
 												}
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
@@ -1171,8 +1168,7 @@ namespace DatevSchnittstelle
 										DataRow kontoZeileVeranstalter = null;
 										if (PropertiesClass.KostenstellenFeld2 == PropertiesForDatev.kostenstellen2Nutzung.KursnummerSchreiben)
 										{
-											string costCentre = cashTermin.Kursnummer.Replace("-", string.Empty);
-											datensatz.Kost2_Kostenstelle = costCentre;
+											datensatz.Kost2_Kostenstelle = cashTermin.Kursnummer.Replace("-", string.Empty);
 										}
 										dict_VeranstalterIDMitBonitasKonto.TryGetValue(veranstalterAdresseID, out kontoZeileVeranstalter);
 										if (kontoZeileVeranstalter == null)
@@ -1304,12 +1300,12 @@ namespace DatevSchnittstelle
 								}
 								if (stornoTermin.ReferenzTeilnehmerTarif.tarifKind == tblMitgliedschaft.tarifArt.Produktverkauf)
 								{
-									// Product cancellations are taken from this.minDate, which
+									// Product cancellations are taken from this.termineImZeitraum, which
 									// holds the invoice pass selection. Cancelled product entries
 									// outside that selection are not found here.
-									IEnumerable<tblCashTermine> produktTermine = from cInMindate in this.minDate
-										where cInMindate.GroupForSummaryInt == stornoTermin.GroupForSummaryInt && cInMindate.entwertet
-										select cInMindate;
+									IEnumerable<tblCashTermine> produktTermine = from termin in this.termineImZeitraum
+										where termin.GroupForSummaryInt == stornoTermin.GroupForSummaryInt && termin.entwertet
+										select termin;
 									this.CreateDatevDataRowProducts(produktTermine.ToList<tblCashTermine>(), unitOfWork, true);
 								}
 								else
@@ -1351,8 +1347,7 @@ namespace DatevSchnittstelle
 											}
 										}
 										string tarifKennung = "V" + stornoTermin.ReferenzTeilnehmerTarif.AutoIDNMTeilnehmerTarife.ToString();
-										int length = tarifKennung.Length;
-										tarifBeschreibung = tarifBeschreibung.Substring(0, Math.Max(0, Math.Min(tarifBeschreibung.Length, 12 - length)));
+										tarifBeschreibung = tarifBeschreibung.Substring(0, Math.Max(0, Math.Min(tarifBeschreibung.Length, 12 - tarifKennung.Length)));
 										kursBezeichnung = tarifBeschreibung + tarifKennung;
 										if (gemappterKurs != null)
 										{
@@ -1373,7 +1368,7 @@ namespace DatevSchnittstelle
 											{
 												DateTime kursEnde = (from x in kursZeiten
 													select x.EndTime).Max<DateTime>();
-												DateTime hilfsDatum = Convert.ToDateTime(kursEnde);
+												DateTime hilfsDatum = kursEnde;
 												hilfsDatum = this.FirstDateOfTheMonth(hilfsDatum.AddMonths(1));
 												DateTime stichtag = hilfsDatum.AddDays(-1.0);
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
@@ -1490,15 +1485,15 @@ namespace DatevSchnittstelle
 											{
 												DateTime kursBeginn = (from x in kursZeiten
 													select x.StartTime).Min<DateTime>();
-												DateTime faelligkeitVorKurs = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
+												DateTime faelligkeitVorKurs = kursBeginn.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
 												DateTime stichtag;
 												if (faelligkeitVorKurs >= stornoTermin.dokErstelltAm)
 												{
-													stichtag = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
+													stichtag = kursBeginn.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
 												}
 												else
 												{
-													stichtag = stornoTermin.dokErstelltAm.AddDays((double)PropertiesClass.AlternativeFaelligkeitBeiUeberschreitenDerUrspruenglichenFaelligkeitDurchRechnungslegung);
+													stichtag = stornoTermin.dokErstelltAm.AddDays(PropertiesClass.AlternativeFaelligkeitBeiUeberschreitenDerUrspruenglichenFaelligkeitDurchRechnungslegung);
 												}
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
@@ -1668,8 +1663,7 @@ namespace DatevSchnittstelle
 										datensatz.Buchungstext = buchungsName;
 										if (PropertiesClass.KostenstellenFeld2 == PropertiesForDatev.kostenstellen2Nutzung.KursnummerSchreiben)
 										{
-											string costCentre = stornoTermin.Kursnummer.Replace("-", string.Empty);
-											datensatz.Kost2_Kostenstelle = costCentre;
+											datensatz.Kost2_Kostenstelle = stornoTermin.Kursnummer.Replace("-", string.Empty);
 										}
 										DataRow kontoZeileVeranstalter = null;
 										dict_VeranstalterIDMitBonitasKonto.TryGetValue(veranstalterAdresseID, out kontoZeileVeranstalter);
@@ -1763,9 +1757,9 @@ namespace DatevSchnittstelle
 								}
 								if (stornoTermin.ReferenzTeilnehmerTarif.tarifKind == tblMitgliedschaft.tarifArt.Produktverkauf)
 								{
-									IEnumerable<tblCashTermine> produktTermine = from cInMindate in this.minDate
-										where cInMindate.GroupForGutschrift == stornoTermin.GroupForGutschrift && cInMindate.entwertet
-										select cInMindate;
+									IEnumerable<tblCashTermine> produktTermine = from termin in this.termineImZeitraum
+										where termin.GroupForGutschrift == stornoTermin.GroupForGutschrift && termin.entwertet
+										select termin;
 									this.CreateDatevDataRowProducts(produktTermine.ToList<tblCashTermine>(), unitOfWork, false);
 								}
 								else
@@ -1805,8 +1799,7 @@ namespace DatevSchnittstelle
 											}
 										}
 										string tarifKennung = "V" + stornoTermin.ReferenzTeilnehmerTarif.AutoIDNMTeilnehmerTarife.ToString();
-										int length = tarifKennung.Length;
-										tarifBeschreibung = tarifBeschreibung.Substring(0, Math.Max(0, Math.Min(tarifBeschreibung.Length, 12 - length)));
+										tarifBeschreibung = tarifBeschreibung.Substring(0, Math.Max(0, Math.Min(tarifBeschreibung.Length, 12 - tarifKennung.Length)));
 										kursBezeichnung = tarifBeschreibung + tarifKennung;
 										if (gemappterKurs != null)
 										{
@@ -1877,7 +1870,7 @@ namespace DatevSchnittstelle
 											{
 												DateTime kursEnde = (from x in kursZeiten
 													select x.EndTime).Max<DateTime>();
-												DateTime hilfsDatum = Convert.ToDateTime(kursEnde);
+												DateTime hilfsDatum = kursEnde;
 												hilfsDatum = this.FirstDateOfTheMonth(hilfsDatum.AddMonths(1));
 												DateTime stichtag = hilfsDatum.AddDays(-1.0);
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
@@ -1994,15 +1987,15 @@ namespace DatevSchnittstelle
 											{
 												DateTime kursBeginn = (from x in kursZeiten
 													select x.StartTime).Min<DateTime>();
-												DateTime faelligkeitVorKurs = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
+												DateTime faelligkeitVorKurs = kursBeginn.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
 												DateTime stichtag;
 												if (faelligkeitVorKurs >= stornoTermin.dokErstelltAm)
 												{
-													stichtag = kursBeginn.AddDays((double)(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen));
+													stichtag = kursBeginn.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
 												}
 												else
 												{
-													stichtag = stornoTermin.dokErstelltAm.AddDays((double)PropertiesClass.AlternativeFaelligkeitBeiUeberschreitenDerUrspruenglichenFaelligkeitDurchRechnungslegung);
+													stichtag = stornoTermin.dokErstelltAm.AddDays(PropertiesClass.AlternativeFaelligkeitBeiUeberschreitenDerUrspruenglichenFaelligkeitDurchRechnungslegung);
 												}
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
@@ -2157,8 +2150,7 @@ namespace DatevSchnittstelle
 										datensatz.Buchungstext = buchungsName;
 										if (PropertiesClass.KostenstellenFeld2 == PropertiesForDatev.kostenstellen2Nutzung.KursnummerSchreiben)
 										{
-											string costCentre = stornoTermin.Kursnummer.Replace("-", string.Empty);
-											datensatz.Kost2_Kostenstelle = costCentre;
+											datensatz.Kost2_Kostenstelle = stornoTermin.Kursnummer.Replace("-", string.Empty);
 										}
 										DataRow kontoZeileVeranstalter = null;
 										dict_VeranstalterIDMitBonitasKonto.TryGetValue(veranstalterAdresseID, out kontoZeileVeranstalter);

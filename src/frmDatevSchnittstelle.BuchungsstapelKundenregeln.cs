@@ -215,14 +215,14 @@ namespace DatevSchnittstelle
                     var cashXPCollectionList = cashXPCollection.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm <= dateMaxThisYear && cash.Mahnstufe == 0).ToList();
                     if (veranstalter != null)
                     {
-                        minDate = cashXPCollectionList.Where(c1 => c1.VeranstalterAdresseID == veranstalter.TNID);
+                        termineImZeitraum = cashXPCollectionList.Where(c1 => c1.VeranstalterAdresseID == veranstalter.TNID);
                     }
                     else
                     {
-                        minDate = cashXPCollectionList;
+                        termineImZeitraum = cashXPCollectionList;
                     }
 
-                    foreach (tblCashTermine cT in minDate)
+                    foreach (tblCashTermine cT in termineImZeitraum)
                     {
                         // Skips entries already transferred, entries not yet processed and entries
                         // with docID of 1 or less.
@@ -258,15 +258,15 @@ namespace DatevSchnittstelle
                                     }
                                 }
 
-                                string kursnummer = string.Empty;
+                                string rechnungsnummer = string.Empty;
 
                                 if (PropertiesClass.EliminiereREMarker)
                                 {
-                                    kursnummer = cT.GroupForSummaryInt.ToString();
+                                    rechnungsnummer = cT.GroupForSummaryInt.ToString();
                                 }
                                 else
                                 {
-                                    kursnummer = "RE" + cT.GroupForSummaryInt.ToString();
+                                    rechnungsnummer = "RE" + cT.GroupForSummaryInt.ToString();
                                 }
                                 var belegfeld2 = string.Empty;
                                 string buchungstext = string.Empty;
@@ -287,8 +287,7 @@ namespace DatevSchnittstelle
                                     // Example: ID 345 gives "V345", so at most 8 description
                                     // characters remain.
                                     var helpstring = "V" + cT.ReferenzTeilnehmerTarif.AutoIDNMTeilnehmerTarife.ToString();
-                                    var helpStringLength = helpstring.Length;
-                                    tarif = tarif.Substring(0, Math.Min(tarif.Length, 12 - helpStringLength));
+                                    tarif = tarif.Substring(0, Math.Min(tarif.Length, 12 - helpstring.Length));
                                     belegfeld2 = tarif + helpstring;
                                 }
 
@@ -310,7 +309,7 @@ namespace DatevSchnittstelle
                                         if (q.Count() > 0)
                                         {
                                             var zeitdatumBis = q.Max(x => x.EndTime);
-                                            DateTime endDate = Convert.ToDateTime(zeitdatumBis);
+                                            DateTime endDate = zeitdatumBis;
                                             // Moves to the last day of the course's final month.
                                             // Example: an end of 10.02.2024 gives 01.03.2024 minus
                                             // one day, which is "290224". All date values here are
@@ -569,7 +568,7 @@ namespace DatevSchnittstelle
                                     buchung.Soll_haben_Kennzeichen = "S";
                                     buchung.Konto = debitor;
                                     buchung.Belegdatum = belegDatum;
-                                    buchung.Belegfeld1 = kursnummer;
+                                    buchung.Belegfeld1 = rechnungsnummer;
                                     if (belegfeld2.Length > 12)
                                     {
                                         belegfeld2 = belegfeld2.Substring(0, 12);
@@ -585,8 +584,7 @@ namespace DatevSchnittstelle
                                     {
                                         // Hyphens are removed from the course number used as cost
                                         // centre 2.
-                                        string c = cT.Kursnummer.Replace("-", string.Empty);
-                                        buchung.Kost2_Kostenstelle = c;
+                                        buchung.Kost2_Kostenstelle = cT.Kursnummer.Replace("-", string.Empty);
                                     }
                                     buchung.Buchungstext = buchungstext;
                                     DataRow veranstalterKonto = null;
@@ -682,8 +680,7 @@ namespace DatevSchnittstelle
                                     tarif = tarif.Umlaute();
                                     tarif = tarif.replaceUnSupportedSigns();
                                     var helpstring = "V" + cT.ReferenzTeilnehmerTarif.AutoIDNMTeilnehmerTarife.ToString();
-                                    var helpStringLength = helpstring.Length;
-                                    tarif = tarif.Substring(0, Math.Min(tarif.Length, 12 - helpStringLength));
+                                    tarif = tarif.Substring(0, Math.Min(tarif.Length, 12 - helpstring.Length));
                                     belegfeld2 = tarif + helpstring;
 
                                 }
@@ -752,7 +749,7 @@ namespace DatevSchnittstelle
                                         if (q.Count() > 0)
                                         {
                                             var zeitdatumBis = q.Max(x => x.EndTime);
-                                            DateTime endDate = Convert.ToDateTime(zeitdatumBis);
+                                            DateTime endDate = zeitdatumBis;
                                             endDate = FirstDateOfTheMonth(endDate.AddMonths(1));
                                             var lastDayOftheMonth = endDate.AddDays(-1);
                                             var jahrEnde = lastDayOftheMonth.Year.ToString().Substring(2, 2);
@@ -944,8 +941,7 @@ namespace DatevSchnittstelle
                                     buchung.Buchungstext = buchungstext;
                                     if (PropertiesClass.KostenstellenFeld2 == PropertiesForDatev.kostenstellen2Nutzung.KursnummerSchreiben)
                                     {
-                                        string c = cT.Kursnummer.Replace("-", string.Empty);
-                                        buchung.Kost2_Kostenstelle = c;
+                                        buchung.Kost2_Kostenstelle = cT.Kursnummer.Replace("-", string.Empty);
                                     }
 
                                     DataRow veranstalterKonto = null;
@@ -1001,7 +997,7 @@ namespace DatevSchnittstelle
                 {
                     if (veranstalter == null)
                     {
-                        minDate = cashXPCollection.Where(cash => 
+                        termineImZeitraum = cashXPCollection.Where(cash => 
                         cash.entwertet && !cash.inBuchhaltungUebertragen 
                         && cash.ReferenzTeilnehmerTarif.FromDate >= dateMinThisYear
                         && cash.ReferenzTeilnehmerTarif.FromDate <= dateMaxThisYear);
@@ -1009,7 +1005,7 @@ namespace DatevSchnittstelle
                     else
                     {
                         
-                        minDate = cashXPCollection.Where(cash => cash.entwertet && 
+                        termineImZeitraum = cashXPCollection.Where(cash => cash.entwertet && 
                         !cash.inBuchhaltungUebertragen 
                         && cash.VeranstalterAdresse == veranstalter 
                         && cash.ReferenzTeilnehmerTarif.FromDate >= dateMinThisYear
@@ -1017,10 +1013,10 @@ namespace DatevSchnittstelle
                     }
                     if (veranstalter != null)
                     {
-                        minDate = minDate.Where(c1 => c1.VeranstalterAdresse == veranstalter);
+                        termineImZeitraum = termineImZeitraum.Where(c1 => c1.VeranstalterAdresse == veranstalter);
                     }
 
-                    foreach (tblCashTermine cT in minDate)
+                    foreach (tblCashTermine cT in termineImZeitraum)
                     {
                         
                         if (!cT.inBuchhaltungUebertragen)
@@ -1040,14 +1036,14 @@ namespace DatevSchnittstelle
                                     decimal netto = Convert.ToDecimal(item["NettoBetrag"].ToString(), CultureInfo.InvariantCulture);
                                     this.dtUST = K3Daten.Helpers.addRowdtUmsatzsteuer(this.dtUST, netto, Convert.ToDecimal(item["UST"].ToString()), true);
                                 }
-                                string kursnummer = string.Empty;
+                                string rechnungsnummer = string.Empty;
                                 if (PropertiesClass.EliminiereREMarker)
                                 {
-                                    kursnummer = cT.GroupForSummaryInt.ToString();
+                                    rechnungsnummer = cT.GroupForSummaryInt.ToString();
                                 }
                                 else
                                 {
-                                    kursnummer = "RE" + cT.GroupForSummaryInt.ToString();
+                                    rechnungsnummer = "RE" + cT.GroupForSummaryInt.ToString();
                                 }
                                 var belegfeld2 = string.Empty;
                                 string buchungstext = string.Empty;
@@ -1064,8 +1060,7 @@ namespace DatevSchnittstelle
                                     tarif = tarif.Umlaute();
                                     tarif = tarif.replaceUnSupportedSigns();
                                     var helpstring = "V" + cT.ReferenzTeilnehmerTarif.AutoIDNMTeilnehmerTarife.ToString();
-                                    var helpStringLength = helpstring.Length;
-                                    tarif = tarif.Substring(0, Math.Min(tarif.Length, 12 - helpStringLength));
+                                    tarif = tarif.Substring(0, Math.Min(tarif.Length, 12 - helpstring.Length));
                                     belegfeld2 = tarif + helpstring;
                                 }
                                 
@@ -1083,7 +1078,7 @@ namespace DatevSchnittstelle
                                         if (q.Count() > 0)
                                         {
                                             var zeitdatumBis = q.Max(x => x.EndTime);
-                                            DateTime endDate = Convert.ToDateTime(zeitdatumBis);
+                                            DateTime endDate = zeitdatumBis;
                                             endDate = FirstDateOfTheMonth(endDate.AddMonths(1));
                                             var lastDayOftheMonth = endDate.AddDays(-1);
                                             var jahrEnde = lastDayOftheMonth.Year.ToString().Substring(2, 2);
@@ -1316,7 +1311,7 @@ namespace DatevSchnittstelle
                                     buchung.Soll_haben_Kennzeichen = "H";
                                     buchung.Konto = debitor;
                                     buchung.Belegdatum = belegDatum;
-                                    buchung.Belegfeld1 = kursnummer;
+                                    buchung.Belegfeld1 = rechnungsnummer;
                                     if (belegfeld2.Length > 12)
                                     {
                                         belegfeld2 = belegfeld2.Substring(0, 12);
@@ -1328,8 +1323,7 @@ namespace DatevSchnittstelle
                                     }
                                     if (PropertiesClass.KostenstellenFeld2 == PropertiesForDatev.kostenstellen2Nutzung.KursnummerSchreiben)
                                     {
-                                        string c = cT.Kursnummer.Replace("-", string.Empty);
-                                        buchung.Kost2_Kostenstelle = c;
+                                        buchung.Kost2_Kostenstelle = cT.Kursnummer.Replace("-", string.Empty);
                                     }
                                     buchung.Buchungstext = buchungstext;
                                     
@@ -1417,8 +1411,7 @@ namespace DatevSchnittstelle
                                     tarif = tarif.Umlaute();
                                     tarif = tarif.replaceUnSupportedSigns();
                                     var helpstring = "V" + cT.ReferenzTeilnehmerTarif.AutoIDNMTeilnehmerTarife.ToString();
-                                    var helpStringLength = helpstring.Length;
-                                    tarif = tarif.Substring(0, Math.Min(tarif.Length, 12 - helpStringLength));
+                                    tarif = tarif.Substring(0, Math.Min(tarif.Length, 12 - helpstring.Length));
                                     belegfeld2 = tarif + helpstring;
                                 }
 
@@ -1488,7 +1481,7 @@ namespace DatevSchnittstelle
                                         if (q.Count() > 0)
                                         {
                                             var zeitdatumBis = q.Max(x => x.EndTime);
-                                            DateTime endDate = Convert.ToDateTime(zeitdatumBis);
+                                            DateTime endDate = zeitdatumBis;
                                             endDate = FirstDateOfTheMonth(endDate.AddMonths(1));
                                             var lastDayOftheMonth = endDate.AddDays(-1);
                                             var jahrEnde = lastDayOftheMonth.Year.ToString().Substring(2, 2);
@@ -1680,8 +1673,7 @@ namespace DatevSchnittstelle
                                     buchung.Buchungstext = buchungstext;
                                     if (PropertiesClass.KostenstellenFeld2 == PropertiesForDatev.kostenstellen2Nutzung.KursnummerSchreiben)
                                     {
-                                        string c = cT.Kursnummer.Replace("-", string.Empty);
-                                        buchung.Kost2_Kostenstelle = c;
+                                        buchung.Kost2_Kostenstelle = cT.Kursnummer.Replace("-", string.Empty);
                                     }
                                     DataRow veranstalterKonto = null;
                                     bonitasDataRowsByID.TryGetValue(veranstalterID, out veranstalterKonto);

@@ -173,14 +173,14 @@ namespace DatevSchnittstelle
 
                 // 01.01.1753 is the earliest value SQL Server datetime accepts; dates at or below
                 // it and dates from today onward are left out of the range.
-                minDate = minXPC.Where(cash => cash.dokErstelltAm > DateTime.Parse("01.01.1753") && cash.dokErstelltAm < DateTime.Today);
+                termineImZeitraum = minXPC.Where(cash => cash.dokErstelltAm > DateTime.Parse("01.01.1753") && cash.dokErstelltAm < DateTime.Today);
 
                 // Min and Max throw InvalidOperationException when no booking falls in the range;
                 // 01.01.1753 then stands for "no booking found", as in the other overloads.
                 try
                 {
-                    dateMin = minDate.Min(x => x.dokErstelltAm);
-                    dateMax = minDate.Max(x => x.dokErstelltAm);
+                    dateMin = termineImZeitraum.Min(x => x.dokErstelltAm);
+                    dateMax = termineImZeitraum.Max(x => x.dokErstelltAm);
                 }
                 catch
                 {
@@ -190,12 +190,12 @@ namespace DatevSchnittstelle
             }
             else
             {
-                minDate = minXPC.Where(cash => cash.Ausfuehrungstermin > DateTime.Parse("01.01.1753") && cash.Ausfuehrungstermin < DateTime.Today);
+                termineImZeitraum = minXPC.Where(cash => cash.Ausfuehrungstermin > DateTime.Parse("01.01.1753") && cash.Ausfuehrungstermin < DateTime.Today);
 
                 try
                 {
-                    dateMin = minDate.Min(x => x.Ausfuehrungstermin);
-                    dateMax = minDate.Max(x => x.Ausfuehrungstermin);
+                    dateMin = termineImZeitraum.Min(x => x.Ausfuehrungstermin);
+                    dateMax = termineImZeitraum.Max(x => x.Ausfuehrungstermin);
                 }
                 catch
                 {
@@ -248,22 +248,21 @@ namespace DatevSchnittstelle
                         DateTime dateMinThisYear = DateTime.Parse("01.01." + Convert.ToInt16(year).ToString());
                         DateTime dateMaxThisYear = DateTime.Parse("31.12." + Convert.ToInt16(year).ToString());
 
-                        CriteriaOperator crit2 = CriteriaOperator.Parse("inBuchhaltungUebertragen = false");
-                        minXPC.Filter = crit2;
+                        minXPC.Filter = CriteriaOperator.Parse("inBuchhaltungUebertragen = false");
                         // The count covers all unprocessed bookings, not only those of the
                         // selected year or organiser.
                         unverarbeitetInsgesamt = minXPC.Count;
 
                         // From 01.01. 00:00 up to the end of 31.12.
-                        var minDate2 = minXPC.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm < dateMaxThisYear.AddDays(1));
+                        var termineImJahr = minXPC.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm < dateMaxThisYear.AddDays(1));
                         if (this.veranstalter != null)
                         {
-                            minDate2 = minDate2.Where(c => c.VeranstalterAdresse == this.veranstalter);
+                            termineImJahr = termineImJahr.Where(c => c.VeranstalterAdresse == this.veranstalter);
                         }
                         try
                         {
-                            dateMin = minDate2.Min(x => x.dokErstelltAm);
-                            dateMax = minDate2.Max(x => x.dokErstelltAm);
+                            dateMin = termineImJahr.Min(x => x.dokErstelltAm);
+                            dateMax = termineImJahr.Max(x => x.dokErstelltAm);
                         }
                         catch (Exception)
                         {
@@ -319,24 +318,23 @@ namespace DatevSchnittstelle
 
 
 
-                        CriteriaOperator crit2 = CriteriaOperator.Parse("inBuchhaltungUebertragen = false");
-                        minXPC.Filter = crit2;
+                        minXPC.Filter = CriteriaOperator.Parse("inBuchhaltungUebertragen = false");
                         unverarbeitetInsgesamt = minXPC.Count;
 
                         if (this.PropertiesClass.SchnittstellenDatumsEintrag == PropertiesForDatev.rechnungsdatumModus.nutzeDatumDokumentenErstellung)
                         {
                             // The last day counts up to its end, not only its midnight.
-                            minDate = minXPC.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm < dateMaxThisYear.AddDays(1));
+                            termineImZeitraum = minXPC.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm < dateMaxThisYear.AddDays(1));
 
 
                             if (this.veranstalter != null)
                             {
-                                minDate = minDate.Where(c => c.VeranstalterAdresse == this.veranstalter);
+                                termineImZeitraum = termineImZeitraum.Where(c => c.VeranstalterAdresse == this.veranstalter);
                             }
                             try
                             {
-                                dateMin = minDate.Min(x => x.dokErstelltAm);
-                                dateMax = minDate.Max(x => x.dokErstelltAm);
+                                dateMin = termineImZeitraum.Min(x => x.dokErstelltAm);
+                                dateMax = termineImZeitraum.Max(x => x.dokErstelltAm);
                             }
                             catch
                             {
@@ -347,12 +345,12 @@ namespace DatevSchnittstelle
                         else
                         {
                             // Execution-date mode has no organiser filter.
-                            minDate = minXPC.Where(cash => cash.Ausfuehrungstermin >= dateMinThisYear && cash.Ausfuehrungstermin < dateMaxThisYear.AddDays(1));
+                            termineImZeitraum = minXPC.Where(cash => cash.Ausfuehrungstermin >= dateMinThisYear && cash.Ausfuehrungstermin < dateMaxThisYear.AddDays(1));
 
                             try
                             {
-                                dateMin = minDate.Min(x => x.Ausfuehrungstermin);
-                                dateMax = minDate.Max(x => x.Ausfuehrungstermin);
+                                dateMin = termineImZeitraum.Min(x => x.Ausfuehrungstermin);
+                                dateMax = termineImZeitraum.Max(x => x.Ausfuehrungstermin);
                             }
                             catch
                             {
@@ -407,8 +405,7 @@ namespace DatevSchnittstelle
 
 
 
-                        CriteriaOperator crit2 = CriteriaOperator.Parse("inBuchhaltungUebertragen = false");
-                        minXPC.Filter = crit2;
+                        minXPC.Filter = CriteriaOperator.Parse("inBuchhaltungUebertragen = false");
                         unverarbeitetInsgesamt = minXPC.Count;
                         // Preset to the "none found" value so the label has defined dates
                         // whichever branch runs.
@@ -416,20 +413,20 @@ namespace DatevSchnittstelle
                         dateMax = DateTime.Parse("01.01.1753");
                         if (this.PropertiesClass.SchnittstellenDatumsEintrag == PropertiesForDatev.rechnungsdatumModus.nutzeDatumDokumentenErstellung)
                         {
-                            minDate = minXPC.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm < dateMaxThisYear.AddDays(1));
+                            termineImZeitraum = minXPC.Where(cash => cash.dokErstelltAm >= dateMinThisYear && cash.dokErstelltAm < dateMaxThisYear.AddDays(1));
 
 
                             if (this.veranstalter != null)
                             {
-                                minDate = minDate.Where(c => c.VeranstalterAdresse == this.veranstalter);
+                                termineImZeitraum = termineImZeitraum.Where(c => c.VeranstalterAdresse == this.veranstalter);
                             }
                             // In this mode the count is narrowed to the month and organiser,
                             // overriding the overall unprocessed count set above.
-                            unverarbeitetInsgesamt = minDate.Count();
+                            unverarbeitetInsgesamt = termineImZeitraum.Count();
                             try
                             {
-                                dateMin = minDate.Min(x => x.dokErstelltAm);
-                                dateMax = minDate.Max(x => x.dokErstelltAm);
+                                dateMin = termineImZeitraum.Min(x => x.dokErstelltAm);
+                                dateMax = termineImZeitraum.Max(x => x.dokErstelltAm);
                             }
                             catch
                             {
@@ -439,12 +436,12 @@ namespace DatevSchnittstelle
                         }
                         else
                         {
-                            minDate = minXPC.Where(cash => cash.Ausfuehrungstermin >= dateMinThisYear && cash.Ausfuehrungstermin < dateMaxThisYear.AddDays(1));
+                            termineImZeitraum = minXPC.Where(cash => cash.Ausfuehrungstermin >= dateMinThisYear && cash.Ausfuehrungstermin < dateMaxThisYear.AddDays(1));
 
                             try
                             {
-                                dateMin = minDate.Min(x => x.Ausfuehrungstermin);
-                                dateMax = minDate.Max(x => x.Ausfuehrungstermin);
+                                dateMin = termineImZeitraum.Min(x => x.Ausfuehrungstermin);
+                                dateMax = termineImZeitraum.Max(x => x.Ausfuehrungstermin);
                             }
                             catch
                             {
@@ -464,7 +461,7 @@ namespace DatevSchnittstelle
         private void Create_Buchungsstapel(object sender, EventArgs e)
         {
             // Non-short-circuit OR; both flags must be true for the export to proceed.
-            if (datev == false | Kontorahmen == false)
+            if (datevGeladen == false | kontenrahmenGeladen == false)
             {
                 MessageBox.Show(TLS_Grundlagendatenerstellen);
                 return;

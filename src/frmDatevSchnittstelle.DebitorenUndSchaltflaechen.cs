@@ -185,7 +185,7 @@ namespace DatevSchnittstelle
 
         private void btnBuchungsstapelProbe_Click(object sender, EventArgs e)
         {
-            if (datev == false | Kontorahmen == false)
+            if (datevGeladen == false | kontenrahmenGeladen == false)
             {
                 MessageBox.Show(TLS_Grundlagendatenerstellen);
                 return;
@@ -201,7 +201,7 @@ namespace DatevSchnittstelle
         /// </summary>
         private void btnLaufendeDatenProbe_Click(object sender, EventArgs e)
         {
-            if (!datev | !Kontorahmen)
+            if (!datevGeladen | !kontenrahmenGeladen)
             {
                 MessageBox.Show(TLS_Grundlagendatenerstellen);
                 return;
@@ -220,7 +220,7 @@ namespace DatevSchnittstelle
 
         private void simpleButton4_Click(object sender, EventArgs e)
         {
-            if (datev == false | Kontorahmen == false)
+            if (datevGeladen == false | kontenrahmenGeladen == false)
             {
                 MessageBox.Show(TLS_Grundlagendatenerstellen);
                 return;
@@ -233,7 +233,7 @@ namespace DatevSchnittstelle
 
         private void simpleButtonBankProbe_Click(object sender, EventArgs e)
         {
-            if (datev == false | Kontorahmen == false)
+            if (datevGeladen == false | kontenrahmenGeladen == false)
             {
                 MessageBox.Show(TLS_Grundlagendatenerstellen);
                 return;
@@ -251,7 +251,7 @@ namespace DatevSchnittstelle
         /// </summary>
         private void btnPreCheckData_Click(object sender, EventArgs e)
         {
-            if (datev == false | Kontorahmen == false)
+            if (datevGeladen == false | kontenrahmenGeladen == false)
             {
                 MessageBox.Show(TLS_Grundlagendatenerstellen);
                 return;

@@ -248,22 +248,21 @@ namespace DatevSchnittstelle
             headerZuUebertragen.FormatName = Header.Formatname.Buchungsstapel;
             headerZuUebertragen.FormatVersion = PropertiesClass.Formatversion;
             headerZuUebertragen.Festschreibeinformationen = PropertiesClass.Festschreibeinformation.ToString();
-            string tag = DateTime.Today.Year.ToString();
+            string jahrHeute = DateTime.Today.Year.ToString();
             String Monat = DateTime.Today.Month.ToString();
             if (Monat.Length == 1)
             { Monat = "0" + Monat; }
             String Tag = DateTime.Today.Day.ToString();
             if (Tag.Length == 1)
             { Tag = "0" + Tag; }
-            string now = tag + Monat + Tag;
+            string now = jahrHeute + Monat + Tag;
             string now2 = DateTime.Now.ToShortTimeString();
             now = now.Replace(".", string.Empty);
             now2 = DateTime.Now.ToLongTimeString();
             now2 = now2.Replace(":", string.Empty);
             // Three fixed digits follow the yyyyMMdd date and the long time with colons removed.
             // With a time format like "14:05:09", the stamp is "20240315140509" plus those digits.
-            string now3 = now + now2 + "237";
-            headerZuUebertragen.Erzeugt_am = now3;
+            headerZuUebertragen.Erzeugt_am = now + now2 + "237";
             headerZuUebertragen.Importiert = string.Empty;
             headerZuUebertragen.Herkunft = "RE";
             headerZuUebertragen.Berater = PropertiesClass.BeraterNummer;
@@ -328,7 +327,7 @@ namespace DatevSchnittstelle
                         // duplicates are ignored.
                         if (!debitorenDict.ContainsKey(c.RefTotblTeilnehmerDeKr.TNID))
                         {
-                            debitorenDict.Add((int)c.RefTotblTeilnehmerDeKr.TNID, c);
+                            debitorenDict.Add(c.RefTotblTeilnehmerDeKr.TNID, c);
                         }
                     }
                 }
@@ -340,13 +339,13 @@ namespace DatevSchnittstelle
                         // Entries are selected if they were paid within the period or carry
                         // individual payment records. Either way, only entries with dunning level
                         // 0 are included.
-                        minDate = cashSales
+                        termineImZeitraum = cashSales
             .Where
             (c => (((c.bezahltAm >= dateMinThisYear && c.bezahltAm <= dateMaxThisYear) || (c.getPaymentAmountStatusList(c.paymentAmountStatus).Data.Count > 0)) && c.Mahnstufe == 0));
                     }
                     else
                     {
-                        minDate = cashSales
+                        termineImZeitraum = cashSales
 .Where
             (c => (
             (((c.bezahltAm >= dateMinThisYear && c.bezahltAm <= dateMaxThisYear) || (c.getPaymentAmountStatusList(c.paymentAmountStatus).Data.Count > 0)) && c.Mahnstufe == 0)
@@ -355,10 +354,10 @@ namespace DatevSchnittstelle
                     }
                     if (veranstalter != null)
                     {
-                        minDate = minDate.Where(c1 => c1.VeranstalterAdresseID == veranstalter.TNID);
+                        termineImZeitraum = termineImZeitraum.Where(c1 => c1.VeranstalterAdresseID == veranstalter.TNID);
                     }
                     // Only positive cash amounts produce bookings.
-                    foreach (tblCashTermine cT in minDate.Where(x => x.CashBetrag > 0))
+                    foreach (tblCashTermine cT in termineImZeitraum.Where(x => x.CashBetrag > 0))
                     {
                         // The VAT table is reset per cash entry, so nothing carries over from the
                         // previous entry.
@@ -397,8 +396,7 @@ namespace DatevSchnittstelle
                                     // description remain. If the suffix is 12 characters or
                                     // longer, the description is dropped entirely.
                                     var vID = "V" + cT.ReferenzTeilnehmerTarif.AutoIDNMTeilnehmerTarife.ToString();
-                                    int lala = vID.Length;
-                                    int maxLength = Math.Max(0, 12 - lala);
+                                    int maxLength = Math.Max(0, 12 - vID.Length);
                                     if (tarifDescription.Length > maxLength)
                                     {
                                         tarifDescription = tarifDescription.Substring(0, maxLength);
@@ -421,23 +419,23 @@ namespace DatevSchnittstelle
                                     month = "0" + month;
                                 }
                                 belegdatum = day + month;
-                                int backActualKasse = 0;
+                                int kundennummer = 0;
                                 // The orderer is preferred as the debtor. Without one, or with ID
                                 // 0, the participant is used.
                                 if (cT.Besteller != null && cT.Besteller.TNID != 0)
                                 {
                                     Buchungstext = cT.Besteller.DisplayName;
-                                    backActualKasse = cT.Besteller.TNID;
+                                    kundennummer = cT.Besteller.TNID;
                                 }
                                 else
                                 {
                                     Buchungstext = cT.ReferenzTeilnehmerTarif.RefToTeilnehmer.DisplayName;
-                                    backActualKasse = (int)cT.ReferenzTeilnehmerTarif.RefToTeilnehmer.TNID;
+                                    kundennummer = cT.ReferenzTeilnehmerTarif.RefToTeilnehmer.TNID;
                                 }
 
                                 var DebitorenKonto = string.Empty;
-                                DebitorenKonto = getDebitorenKonto(K3Daten.dbLookUp.getTeilnehmerByID(backActualKasse));
-                                var KreditKonto = cT.VeranstalterAdresseID;
+                                DebitorenKonto = getDebitorenKonto(K3Daten.dbLookUp.getTeilnehmerByID(kundennummer));
+                                var veranstalterID = cT.VeranstalterAdresseID;
 
                                 string Endprüfung = string.Empty;
                                 string Endprüfung2 = string.Empty;
@@ -515,7 +513,7 @@ namespace DatevSchnittstelle
                                             DataRow drVAT = null;
                                             // The row is looked up by organizer ID. Rows[0] throws
                                             // if the accounts table is empty.
-                                            pDictVATToSolsafenKontenMapping.TryGetValue((int)KreditKonto, out drVAT);
+                                            pDictVATToSolsafenKontenMapping.TryGetValue(veranstalterID, out drVAT);
                                             if (drVAT == null)
                                             {
                                                 drVAT = dtKontenSolsafen().Rows[0];
@@ -580,7 +578,7 @@ namespace DatevSchnittstelle
                                     }
                                     bu.Buchungstext = Buchungstext;
                                     DataRow drVAT = null;
-                                    pDictVATToSolsafenKontenMapping.TryGetValue((int)KreditKonto, out drVAT);
+                                    pDictVATToSolsafenKontenMapping.TryGetValue(veranstalterID, out drVAT);
                                     if (drVAT == null)
                                     {
                                         drVAT = dtKontenSolsafen().Rows[0];
@@ -774,8 +772,7 @@ namespace DatevSchnittstelle
         /// </summary>
         private string getCurVal(decimal Preis)
         {
-            string value = String.Format("{0:F2}", Preis);
-            return value;
+            return String.Format("{0:F2}", Preis);
         }
     }
 }

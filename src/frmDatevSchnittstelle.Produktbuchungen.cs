@@ -262,7 +262,7 @@ namespace DatevSchnittstelle
 				{
 					foreach (tblOrders o in tt.ReferenceOrderToTarif)
 					{
-						string konto = lookUpErlöskontoSKR(((o.VAT * 100).ToString()));
+						string konto = lookUpErlöskontoSKR((o.VAT * 100).ToString());
 
 						ek.Add(konto);
 					}
@@ -289,7 +289,7 @@ namespace DatevSchnittstelle
 					orders.AddRange(tt.ReferenceOrderToTarif.ToList());
 					foreach (tblOrders o in orders)
 					{
-						string konto = lookUpErlöskontoSKR(((o.VAT * 100).ToString()));
+						string konto = lookUpErlöskontoSKR((o.VAT * 100).ToString());
 						var eintragKonto = list.FirstOrDefault(x => x.BuchungsKonto == konto);
 
 						if (eintragKonto == null)
@@ -354,9 +354,9 @@ namespace DatevSchnittstelle
 				}
 
 
-				var umsatzLong = mDatevEinlesen.Betrag;
+				var umsatz = mDatevEinlesen.Betrag;
 
-				b.Umsatz = getCurVal(umsatzLong);
+				b.Umsatz = getCurVal(umsatz);
 
 				//wichtig für export kostenloserkursbuchungscodes
 
@@ -371,7 +371,7 @@ namespace DatevSchnittstelle
 					if (mDatevEinlesen.Betrag < 0)
 					{
 						b.Soll_haben_Kennzeichen = "H";
-						b.Umsatz = getCurVal(-1 * umsatzLong);
+						b.Umsatz = getCurVal(-1 * umsatz);
 					}
 				}
 				else

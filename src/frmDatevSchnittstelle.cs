@@ -29,7 +29,7 @@ namespace DatevSchnittstelle
             get { return _Stammdaten; }
             set { _Stammdaten = value; }
         }
-        private IEnumerable<tblCashTermine> minDate;
+        private IEnumerable<tblCashTermine> termineImZeitraum;
         private string _GetFallBackKostenstelle;
         private string _GetFallBackBankKonto;
 
@@ -109,8 +109,8 @@ namespace DatevSchnittstelle
 
         private bool isLoading = false;
 
-        private bool datev = false;
-        private bool Kontorahmen = false;
+        private bool datevGeladen = false;
+        private bool kontenrahmenGeladen = false;
 
 
         private string _Stammdaten = string.Empty;
@@ -274,7 +274,7 @@ namespace DatevSchnittstelle
 
                         PropertiesClass = (PropertiesForDatev)bformatter.Deserialize(stream);
                         stream.Close();
-                        datev = true;
+                        datevGeladen = true;
                     }
 
 
@@ -303,7 +303,7 @@ namespace DatevSchnittstelle
 
                         PropertiesClass = (PropertiesForDatev)bformatter.Deserialize(stream);
                         stream.Close();
-                        datev = true;
+                        datevGeladen = true;
                     }
                 }
                 else
@@ -325,7 +325,7 @@ namespace DatevSchnittstelle
 
                         Kontenrahmen = (CKontenRahmen)bformatter.Deserialize(stream);
                         stream.Close();
-                        Kontorahmen = true;
+                        kontenrahmenGeladen = true;
                     }
                 }
                 else
@@ -345,7 +345,7 @@ namespace DatevSchnittstelle
 
                         Kontenrahmen = (CKontenRahmen)bformatter.Deserialize(stream);
                         stream.Close();
-                        Kontorahmen = true;
+                        kontenrahmenGeladen = true;
                     }
                 }
                 else
@@ -424,9 +424,9 @@ namespace DatevSchnittstelle
             var LastDebitorenNummer = Kontenrahmen.DebitorenKontenUntergrenze;
 
             var query = new XPQuery<tblCashTermine>(DevExpress.Xpo.XpoDefault.Session);
-            var b = query.Select(c => c.Besteller).Distinct();
+            var besteller = query.Select(c => c.Besteller).Distinct();
             int startpunkt = LastDebitorenNummer;
-            foreach (tblTeilnehmer item in b)
+            foreach (tblTeilnehmer item in besteller)
             {
                 if (item.DebitorenKreditoren.Count == 0)
                 {
@@ -436,7 +436,7 @@ namespace DatevSchnittstelle
                     var current = Convert.ToInt32(query1.Max(x => x.Debitorennummer1));
                     if (current > LastDebitorenNummer)
                     {
-                        startpunkt = (int)current + 1;
+                        startpunkt = current + 1;
                     }
                     if (startpunkt > LastDebitorenNummer)
                     {
@@ -480,7 +480,7 @@ namespace DatevSchnittstelle
 
         private void btnGenerateStammdaten_Click(object sender, EventArgs e)
         {
-            if (datev == false || Kontorahmen == false)
+            if (datevGeladen == false || kontenrahmenGeladen == false)
             {
                 MessageBox.Show(TLS_Grundlagendatenerstellen);
                 return;
@@ -581,8 +581,7 @@ namespace DatevSchnittstelle
                                     {
                                         if (item.Vorname.Length > 30)
                                         {
-                                            var vornameneuK = item.Vorname.Substring(0, 29);
-                                            stamm.Vorname_Adresstyp_Natrl_Person = vornameneuK;
+                                            stamm.Vorname_Adresstyp_Natrl_Person = item.Vorname.Substring(0, 29);
                                         }
                                         else
                                         {
@@ -628,8 +627,7 @@ namespace DatevSchnittstelle
                                         {
                                             if (adresse.Ort.Length > 30)
                                             {
-                                                var neuOrt = adresse.Ort.Substring(0, 29);
-                                                stamm.Ort = neuOrt;
+                                                stamm.Ort = adresse.Ort.Substring(0, 29);
                                             }
                                             else
                                             {

@@ -21,7 +21,7 @@ namespace DatevSchnittstelle
         public frmProperties()
         {
             InitializeComponent();
-            LocalizeExtension.LocalizeNow((this));
+            LocalizeExtension.LocalizeNow(this);
         }
 
         public void loadForm(string veranstaltername)
@@ -80,8 +80,7 @@ namespace DatevSchnittstelle
                     versionId = csb.VersionsID;
                 }
                 MemoryStream memStream = new MemoryStream();
-                var locPath = file;
-                memStream = streamHelper.CreateMemoryStream(locPath);
+                memStream = streamHelper.CreateMemoryStream(file);
                 csb.doc = streamHelper.convertToCompressedByte(memStream);
                 csb.docExt = "DatevProperties";
                 csb.DocName = "datev.pop";
