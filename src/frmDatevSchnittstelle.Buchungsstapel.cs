@@ -222,7 +222,7 @@ namespace DatevSchnittstelle
 						// afterwards if one is set.
 						this.termineImZeitraum = (from cash in cashCollection
 							where cash.dokErstelltAm >= this.dateMinThisYear && cash.dokErstelltAm <= this.dateMaxThisYear && cash.Mahnstufe == 0 && !PropertiesClass.ExcludedTarifIDs.Contains(cash.ReferenzTeilnehmerTarif.RefIDToTarif.AutoIDMitgliedschaft)
-							select cash).ToList<tblCashTermine>();
+							select cash).ToList();
 						if (this.veranstalter != null)
 						{
 							this.termineImZeitraum = from c1 in this.termineImZeitraum
@@ -236,7 +236,7 @@ namespace DatevSchnittstelle
 						// batch number, regardless of the transferred flag or the date.
 						this.termineImZeitraum = (from x in cashCollection
 							where x.BuchhaltungsstapelNummer == this.StapelID && !x.entwertet
-							select x).ToList<tblCashTermine>();
+							select x).ToList();
 					}
 					foreach (tblCashTermine cashTermin in this.termineImZeitraum)
 					{
@@ -252,7 +252,7 @@ namespace DatevSchnittstelle
 							InvoiceTotalValuesOnDocumentCollection invoiceValues = cashTermin.getValuesfromInvoicePrintig();
 							if (invoiceValues.InvoiceValueCollection.Count > 0)
 							{
-								InvoiceTotalValuesOnDocument totalLine = invoiceValues.InvoiceValueCollection.Where((InvoiceTotalValuesOnDocument x) => x.LineType == InvoiceTotalValuesOnDocument.lineType.Total).FirstOrDefault<InvoiceTotalValuesOnDocument>();
+								InvoiceTotalValuesOnDocument totalLine = invoiceValues.InvoiceValueCollection.Where(x => x.LineType == InvoiceTotalValuesOnDocument.lineType.Total).FirstOrDefault();
 								decimal bruttoValue = totalLine.BruttoValue;
 							}
 							// A group is booked only once, when its first member is reached. Every
@@ -307,7 +307,7 @@ namespace DatevSchnittstelle
 									// For product sales, all non-cancelled members of the group
 									// from the current selection are passed on together. That
 									// method builds their lines itself.
-									this.CreateDatevDataRowProducts(produktTermine.ToList<tblCashTermine>(), unitOfWork, true);
+									this.CreateDatevDataRowProducts(produktTermine.ToList(), unitOfWork, true);
 								}
 								else
 								{
@@ -337,7 +337,7 @@ namespace DatevSchnittstelle
 												// VerrechnungsID. Any failure, including an empty
 												// list, leaves gemappterKurs null and the normal
 												// account logic applies.
-												gemappterKurs = tarifByVerrechnungsID.OrderBy((tblTarifeTeilnehmer x) => x.AutoIDNMTeilnehmerTarife).LastOrDefault<tblTarifeTeilnehmer>().GuidIDFromCourse;
+												gemappterKurs = tarifByVerrechnungsID.OrderBy(x => x.AutoIDNMTeilnehmerTarife).LastOrDefault().GuidIDFromCourse;
 											}
 											catch
 											{
@@ -373,10 +373,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == cashTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursEnde = (from x in kursZeiten
-													select x.EndTime).Max<DateTime>();
+													select x.EndTime).Max();
 												DateTime hilfsDatum = kursEnde;
 												// End of the service period month: take the month
 												// after the course end, go to its first day, then
@@ -411,10 +411,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == cashTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime stichtag = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
 												belegfeld2Datum = tagText + this.add0IfNeeded(stichtag.Month.ToString()) + jahrKurz;
@@ -435,10 +435,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == cashTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime stichtag = (from x in kursZeiten
-													select x.EndTime).Max<DateTime>();
+													select x.EndTime).Max();
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
 												belegfeld2Datum = tagText + this.add0IfNeeded(stichtag.Month.ToString()) + jahrKurz;
@@ -466,10 +466,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == cashTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursBeginn = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												// If the course had already started when the
 												// document was created, the document date is used.
 												// Otherwise the course start date is used.
@@ -504,10 +504,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == cashTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursBeginn = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												// The due date lies AllgemeineFaelligkeitInTagen
 												// days before course start. If the invoice was
 												// created later than that, it is instead the
@@ -641,18 +641,18 @@ namespace DatevSchnittstelle
 									// only, so the batch matches the document to the cent.
 									if (rechnungsWerte.InvoiceValueCollection.Count > 0 && summeUST != (from x in rechnungsWerte.InvoiceValueCollection
 										where x.LineType == InvoiceTotalValuesOnDocument.lineType.Total
-										select x).Sum((InvoiceTotalValuesOnDocument x) => x.BruttoValue))
+										select x).Sum(x => x.BruttoValue))
 									{
 										differenz = summeUST - (from x in rechnungsWerte.InvoiceValueCollection
 											where x.LineType == InvoiceTotalValuesOnDocument.lineType.Total
-											select x).Sum((InvoiceTotalValuesOnDocument x) => x.BruttoValue);
+											select x).Sum(x => x.BruttoValue);
 										differenzKorrigieren = true;
 										// A printed total of zero while the VAT rows are positive
 										// is not treated as a rounding difference. In that case
 										// the amounts are booked unchanged.
 										if (summeUST > 0m && (from x in rechnungsWerte.InvoiceValueCollection
 											where x.LineType == InvoiceTotalValuesOnDocument.lineType.Total
-											select x).Sum((InvoiceTotalValuesOnDocument x) => x.BruttoValue) == 0m)
+											select x).Sum(x => x.BruttoValue) == 0m)
 										{
 											differenzKorrigieren = false;
 										}
@@ -825,7 +825,7 @@ namespace DatevSchnittstelle
 									IEnumerable<tblCashTermine> produktTermine = from termin in this.termineImZeitraum
 										where termin.GroupForGutschrift == cashTermin.GroupForGutschrift && !termin.entwertet
 										select termin;
-									this.CreateDatevDataRowProducts(produktTermine.ToList<tblCashTermine>(), unitOfWork, false);
+									this.CreateDatevDataRowProducts(produktTermine.ToList(), unitOfWork, false);
 								}
 								else
 								{
@@ -861,7 +861,7 @@ namespace DatevSchnittstelle
 											{
 												tblTarifeTeilnehmer verrechnungsID = cashTermin.ReferenzTeilnehmerTarif.VerrechnungsID;
 												List<tblTarifeTeilnehmer> tarifByVerrechnungsID = dbLookUp.getTarifByVerrechnungsID(verrechnungsID);
-												gemappterKurs = tarifByVerrechnungsID.OrderBy((tblTarifeTeilnehmer x) => x.AutoIDNMTeilnehmerTarife).LastOrDefault<tblTarifeTeilnehmer>().GuidIDFromCourse;
+												gemappterKurs = tarifByVerrechnungsID.OrderBy(x => x.AutoIDNMTeilnehmerTarife).LastOrDefault().GuidIDFromCourse;
 											}
 											catch
 											{
@@ -932,10 +932,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == cashTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursEnde = (from x in kursZeiten
-													select x.EndTime).Max<DateTime>();
+													select x.EndTime).Max();
 												DateTime hilfsDatum = kursEnde;
 												hilfsDatum = this.FirstDateOfTheMonth(hilfsDatum.AddMonths(1));
 												DateTime stichtag = hilfsDatum.AddDays(-1.0);
@@ -959,10 +959,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == cashTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime stichtag = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
 												belegfeld2Datum = tagText + this.add0IfNeeded(stichtag.Month.ToString()) + jahrKurz;
@@ -983,10 +983,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == cashTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime stichtag = (from x in kursZeiten
-													select x.EndTime).Max<DateTime>();
+													select x.EndTime).Max();
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
 												belegfeld2Datum = tagText + this.add0IfNeeded(stichtag.Month.ToString()) + jahrKurz;
@@ -1014,10 +1014,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == cashTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursBeginn = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												if (kursBeginn <= cashTermin.dokErstelltAm)
 												{
 													DateTime stichtag = cashTermin.dokErstelltAm;
@@ -1049,10 +1049,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == cashTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursBeginn = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												DateTime faelligkeitVorKurs = kursBeginn.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
 												DateTime stichtag;
 												if (faelligkeitVorKurs >= cashTermin.dokErstelltAm)
@@ -1108,11 +1108,11 @@ namespace DatevSchnittstelle
 									decimal differenz = 0m;
 									if (rechnungsWerte.InvoiceValueCollection.Count > 0 && summeUST != (from x in rechnungsWerte.InvoiceValueCollection
 										where x.LineType == InvoiceTotalValuesOnDocument.lineType.Total
-										select x).Sum((InvoiceTotalValuesOnDocument x) => x.BruttoValue))
+										select x).Sum(x => x.BruttoValue))
 									{
 										differenz = summeUST - (from x in rechnungsWerte.InvoiceValueCollection
 											where x.LineType == InvoiceTotalValuesOnDocument.lineType.Total
-											select x).Sum((InvoiceTotalValuesOnDocument x) => x.BruttoValue);
+											select x).Sum(x => x.BruttoValue);
 										differenzKorrigieren = true;
 									}
 									foreach (DataRow buchungsZeile in this.dtUST.Rows)
@@ -1306,7 +1306,7 @@ namespace DatevSchnittstelle
 									IEnumerable<tblCashTermine> produktTermine = from termin in this.termineImZeitraum
 										where termin.GroupForSummaryInt == stornoTermin.GroupForSummaryInt && termin.entwertet
 										select termin;
-									this.CreateDatevDataRowProducts(produktTermine.ToList<tblCashTermine>(), unitOfWork, true);
+									this.CreateDatevDataRowProducts(produktTermine.ToList(), unitOfWork, true);
 								}
 								else
 								{
@@ -1340,7 +1340,7 @@ namespace DatevSchnittstelle
 											{
 												tblTarifeTeilnehmer verrechnungsID = stornoTermin.ReferenzTeilnehmerTarif.VerrechnungsID;
 												List<tblTarifeTeilnehmer> tarifByVerrechnungsID = dbLookUp.getTarifByVerrechnungsID(verrechnungsID);
-												gemappterKurs = tarifByVerrechnungsID.OrderBy((tblTarifeTeilnehmer x) => x.AutoIDNMTeilnehmerTarife).LastOrDefault<tblTarifeTeilnehmer>().GuidIDFromCourse;
+												gemappterKurs = tarifByVerrechnungsID.OrderBy(x => x.AutoIDNMTeilnehmerTarife).LastOrDefault().GuidIDFromCourse;
 											}
 											catch
 											{
@@ -1364,10 +1364,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == stornoTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursEnde = (from x in kursZeiten
-													select x.EndTime).Max<DateTime>();
+													select x.EndTime).Max();
 												DateTime hilfsDatum = kursEnde;
 												hilfsDatum = this.FirstDateOfTheMonth(hilfsDatum.AddMonths(1));
 												DateTime stichtag = hilfsDatum.AddDays(-1.0);
@@ -1391,10 +1391,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == stornoTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime stichtag = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
 												belegfeld2Datum = tagText + this.add0IfNeeded(stichtag.Month.ToString()) + jahrKurz;
@@ -1415,10 +1415,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == stornoTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime stichtag = (from x in kursZeiten
-													select x.EndTime).Max<DateTime>();
+													select x.EndTime).Max();
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
 												belegfeld2Datum = tagText + this.add0IfNeeded(stichtag.Month.ToString()) + jahrKurz;
@@ -1446,10 +1446,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == stornoTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursBeginn = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												if (kursBeginn <= stornoTermin.dokErstelltAm)
 												{
 													DateTime stichtag = stornoTermin.dokErstelltAm;
@@ -1481,10 +1481,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == stornoTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursBeginn = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												DateTime faelligkeitVorKurs = kursBeginn.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
 												DateTime stichtag;
 												if (faelligkeitVorKurs >= stornoTermin.dokErstelltAm)
@@ -1626,11 +1626,11 @@ namespace DatevSchnittstelle
 									decimal differenz = 0m;
 									if (rechnungsWerte.InvoiceValueCollection.Count > 0 && summeUST != (from x in rechnungsWerte.InvoiceValueCollection
 										where x.LineType == InvoiceTotalValuesOnDocument.lineType.Total
-										select x).Sum((InvoiceTotalValuesOnDocument x) => x.BruttoValue))
+										select x).Sum(x => x.BruttoValue))
 									{
 										differenz = summeUST - (from x in rechnungsWerte.InvoiceValueCollection
 											where x.LineType == InvoiceTotalValuesOnDocument.lineType.Total
-											select x).Sum((InvoiceTotalValuesOnDocument x) => x.BruttoValue);
+											select x).Sum(x => x.BruttoValue);
 										differenzKorrigieren = true;
 									}
 									foreach (DataRow buchungsZeile in this.dtUST.Rows)
@@ -1760,7 +1760,7 @@ namespace DatevSchnittstelle
 									IEnumerable<tblCashTermine> produktTermine = from termin in this.termineImZeitraum
 										where termin.GroupForGutschrift == stornoTermin.GroupForGutschrift && termin.entwertet
 										select termin;
-									this.CreateDatevDataRowProducts(produktTermine.ToList<tblCashTermine>(), unitOfWork, false);
+									this.CreateDatevDataRowProducts(produktTermine.ToList(), unitOfWork, false);
 								}
 								else
 								{
@@ -1792,7 +1792,7 @@ namespace DatevSchnittstelle
 											{
 												tblTarifeTeilnehmer verrechnungsID = stornoTermin.ReferenzTeilnehmerTarif.VerrechnungsID;
 												List<tblTarifeTeilnehmer> tarifByVerrechnungsID = dbLookUp.getTarifByVerrechnungsID(verrechnungsID);
-												gemappterKurs = tarifByVerrechnungsID.OrderBy((tblTarifeTeilnehmer x) => x.AutoIDNMTeilnehmerTarife).LastOrDefault<tblTarifeTeilnehmer>().GuidIDFromCourse;
+												gemappterKurs = tarifByVerrechnungsID.OrderBy(x => x.AutoIDNMTeilnehmerTarife).LastOrDefault().GuidIDFromCourse;
 											}
 											catch
 											{
@@ -1866,10 +1866,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == stornoTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursEnde = (from x in kursZeiten
-													select x.EndTime).Max<DateTime>();
+													select x.EndTime).Max();
 												DateTime hilfsDatum = kursEnde;
 												hilfsDatum = this.FirstDateOfTheMonth(hilfsDatum.AddMonths(1));
 												DateTime stichtag = hilfsDatum.AddDays(-1.0);
@@ -1893,10 +1893,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == stornoTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime stichtag = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
 												belegfeld2Datum = tagText + this.add0IfNeeded(stichtag.Month.ToString()) + jahrKurz;
@@ -1917,10 +1917,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == stornoTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime stichtag = (from x in kursZeiten
-													select x.EndTime).Max<DateTime>();
+													select x.EndTime).Max();
 												string jahrKurz = stichtag.Year.ToString().Substring(2, 2);
 												string tagText = this.add0IfNeeded(stichtag.Day.ToString());
 												belegfeld2Datum = tagText + this.add0IfNeeded(stichtag.Month.ToString()) + jahrKurz;
@@ -1948,10 +1948,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == stornoTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursBeginn = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												if (kursBeginn <= stornoTermin.dokErstelltAm)
 												{
 													DateTime stichtag = stornoTermin.dokErstelltAm;
@@ -1983,10 +1983,10 @@ namespace DatevSchnittstelle
 											IQueryable<tblKursTimeline> kursZeiten = from c2 in zeitQuery
 												where c2.GuidKursID == stornoTermin.ReferenzTeilnehmerTarif.GuidIDFromCourse
 												select c2;
-											if (kursZeiten.Count<tblKursTimeline>() > 0)
+											if (kursZeiten.Count() > 0)
 											{
 												DateTime kursBeginn = (from x in kursZeiten
-													select x.StartTime).Min<DateTime>();
+													select x.StartTime).Min();
 												DateTime faelligkeitVorKurs = kursBeginn.AddDays(-1 * PropertiesClass.AllgemeineFaelligkeitInTagen);
 												DateTime stichtag;
 												if (faelligkeitVorKurs >= stornoTermin.dokErstelltAm)
@@ -2104,11 +2104,11 @@ namespace DatevSchnittstelle
 									decimal differenz = 0m;
 									if (rechnungsWerte.InvoiceValueCollection.Count > 0 && summeUST != (from x in rechnungsWerte.InvoiceValueCollection
 										where x.LineType == InvoiceTotalValuesOnDocument.lineType.Total
-										select x).Sum((InvoiceTotalValuesOnDocument x) => x.BruttoValue))
+										select x).Sum(x => x.BruttoValue))
 									{
 										differenz = summeUST - (from x in rechnungsWerte.InvoiceValueCollection
 											where x.LineType == InvoiceTotalValuesOnDocument.lineType.Total
-											select x).Sum((InvoiceTotalValuesOnDocument x) => x.BruttoValue);
+											select x).Sum(x => x.BruttoValue);
 										differenzKorrigieren = true;
 									}
 									foreach (DataRow buchungsZeile in this.dtUST.Rows)
