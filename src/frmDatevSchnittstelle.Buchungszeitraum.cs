@@ -314,7 +314,7 @@ namespace DatevSchnittstelle
                         // The "dd.MM." prefix plus the year gives the start; the end gets one more
                         // year, e.g. year "2023" with start 01.04. gives 01.04.2023 to 31.03.2024.
                         DateTime dateMinThisYear = DateTime.Parse(buchungsJahrAnfang + Convert.ToInt16(year).ToString());
-                        DateTime dateMaxThisYear = DateTime.Parse(buchungsJahrEnde + Convert.ToInt16(year).ToString()).AddYears(1);
+                        DateTime dateMaxThisYear = dateMinThisYear.AddYears(1).AddDays(-1);
 
 
 

@@ -190,5 +190,24 @@ namespace DatevSchnittstelle.Tests
                 Assert.Empty(dialoge.Meldungen);
             }
         }
+
+        /// <summary>
+        /// A fiscal year that starts on 01.01. ends on 31.12. of the same year.
+        /// </summary>
+        [Fact]
+        public void AbweichendesJahrAbJanuar_EndetImSelbenJahr()
+        {
+            Umgebung.Daten(Testdaten.ZweiVeranstalter + Testdaten.Rechnung(4, 3, 1, 1003, "2025-09-30T10:00:00"));
+            PropertiesForDatev datev = Umgebung.Datev();
+            datev.nutzeKeinAbweichendesWirtschaftjahr = false;
+            datev.BeginnDesGeschaeftsjahres = new DateTime(1990, 1, 1);
+            Umgebung.Einstellungen(datev, Umgebung.Kontenrahmen());
+            using (var dialoge = new Dialoge())
+            using (var fenster = Umgebung.Fenster())
+            {
+                Umgebung.Feld<ComboBox>(fenster, "cboBuchungsJahre").SelectedItem = "2025";
+                Assert.Contains("<b>letzter Tag: </b>31.12.2025", Umgebung.Feld<Label>(fenster, "labelControl1").Text);
+            }
+        }
     }
 }
